@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AlarmPopUp : MonoBehaviour
+{
+    public Text popUpText;
+    public Text popUpTitle;
+    public GameObject BlockObject;
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class CircleTurn : MonoBehaviour
+{
+	public float speed;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+	void OnGUI()
+    {
+		transform.Rotate(Vector3.forward * Time.deltaTime * speed);
+    }
+}

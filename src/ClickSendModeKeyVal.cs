@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class ClickSendModeKeyVal : MonoBehaviour , IPointerClickHandler {
+
+	public ModeKeyValue mkvToSend;
+	public ModeManager modeManagerToSendTo;
+	public Text buttonText;
+
+	public void OnPointerClick (PointerEventData eventData)
+	{
+		if (mkvToSend != null && modeManagerToSendTo != null && mkvToSend.bButton != null && mkvToSend.gMode != null) {
+			if (buttonText == null)
+				modeManagerToSendTo.AddModeKeyValue (mkvToSend);
+			else
+				modeManagerToSendTo.AddModeKeyValue (mkvToSend, buttonText);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum ModelCode : int
+{
+    C3,
+    C6
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+    public enum MonitorTrendUpdate
+    {
+        nop = 0,
+        redrawPlots,
+        redrawAxis,
+        changeParameter
+    }

@@ -1,0 +1,8 @@
+/// <summary>
+/// Label and unit shown for a parameter
+/// </summary>
+public struct ParamFacade
+{
+    public string Label;
+    public string Unit;
+}

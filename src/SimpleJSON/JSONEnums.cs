@@ -1,0 +1,19 @@
+namespace SimpleJSON
+{
+    public enum JSONNodeType
+    {
+        Array = 1,
+        Object,
+        String,
+        Number,
+        NullValue,
+        Boolean,
+        None,
+    }
+
+    public enum JSONTextMode
+    {
+        Compact = 0,
+        Indent,
+    }
+}

@@ -1,0 +1,7 @@
+namespace VentBackend
+{
+    public interface IAPVController
+    {
+        float getControl_Pinsp();
+    }
+}

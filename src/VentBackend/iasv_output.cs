@@ -1,0 +1,37 @@
+namespace VentBackend
+{
+    public enum iasv_output
+    {
+        IASV_RR = 0,
+        IASV_ITOE,
+        IASV_PINSP,
+        IASV_VTARGET,
+        IASV_MV_TARGET,
+        IASV_TITARGET,
+        IASV_PEEP,
+        IASV_FIO2,
+        IASV_P_MV,
+        IASV_O2_FROZEN,
+        IASV_MV_FROZEN,
+        IASV_ALRM_PLIM,
+        IASV_PERFORM_AUTO_RECRUITMENT,
+        IASV_FIO2_CHANGE_COUNTDOWN,
+        IASV_PEEP_CHANGE_COUNTDOWN,
+        IASV_MV_CTRL_STATE,
+        IASV_O2_PEEP_STATE,
+        IASV_O2_FIO2_STATE,
+        IASV_O2_AR_STATE,
+        IASV_MV_IS_SPONT,
+        IASV_O2_100P_ESC,
+        IASV_RR_TARGET,
+        IASV_O2_UPPER_THREASHOLD,
+        IASV_O2_LOWER_THREASHOLD,
+        IASV_CO2_UPPER_THREASHOLD,
+        IASV_CO2_LOWER_THREASHOLD,
+        IASV_CO2_IS_SPONT,
+        IASV_CO2_SPONT_UPPER_THREASHOLD,
+        IASV_CO2_SPONT_LOWER_THREASHOLD,
+        _IASV_P_LIMIT,
+        IASV_OUTPUT_ELEMENT_NUM,
+    }
+}
