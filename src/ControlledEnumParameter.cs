@@ -83,6 +83,9 @@ public class ControlledEnumParameter : ControlledParameter {
     public override string FormatValue(float value) {
         return FormatValue((int)value);
     }
+    public override string FormatValue(float value, bool convert) {
+        return FormatValue((int)value);
+    }
     public override string GetCurrentValueString() {
         return FormatValue(m_value);
     }

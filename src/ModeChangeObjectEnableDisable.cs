@@ -67,17 +67,3 @@ public class ModeKeyValue
     /// </summary>
     public GameObject gMode;
 }
-
-[System.Serializable]
-public class ModeBackupEnabled
-{
-    public string modeName = "";
-    public bool isEnabled = true;
-}
-
-[System.Serializable]
-public class TabsPerMode
-{
-    public string modeName = "";
-    public bool enabled_more;
-}

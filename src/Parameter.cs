@@ -1,15 +1,6 @@
 using System;
 using System.Globalization;
 
-public enum ParameterEvents
-{
-    Name      = 0x0001,
-    Value     = 0x0002,
-    Unit      = 0x0004,
-    LabelName = 0x0008,
-    Activate  = 0x0010,
-    SetLimits = 0x0020
-}
 
 public static class ParameterEventsExtension
 {

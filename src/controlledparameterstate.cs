@@ -21,7 +21,8 @@ public enum ControlledParameterState
     Edit = (1 << 3),
     DefaultActive = (1 << 4),
     DefaultPreset = (1 << 5),
-    Hidden = (1 << 6)
+    Hidden = (1 << 6),
+    NEW_ACTIVE = (1 << 7)
 };
 
 

@@ -10,10 +10,6 @@ using System;
 namespace VentBackend
 {
     /// <summary>External interface for an APV controller.</summary>
-    interface IAPVController
-    {
-        float getControl_Pinsp();
-    }
 
 
     /// <summary>The pressure controller for an APV mode.</summary>

@@ -1,0 +1,119 @@
+// The host's commands: what Unity's player does for a user (DESIGN.md, "The start").
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    /// <summary>Runs one command line and returns what it prints.</summary>
+    public static string Run(string line)
+    {
+        string[] w = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+        string rest(int i) { return string.Join(" ", line.Trim().Split(new[] { ' ' }, i + 1, StringSplitOptions.RemoveEmptyEntries).Skip(i)); }
+        try
+        {
+            switch (w[0])
+            {
+                case "wait": Player.Run(Float(w[1])); return "";
+                case "load": SceneManager.LoadScene(int.Parse(w[1])); Player.Frame(); return "";
+                case "click": return Click(Find(w[1]));
+                case "set": return Set(Find(w[1]), rest(2));
+                case "send": return Send(Find(w[1]), w[2], w.Length > 3 ? rest(3) : null);
+                case "key": return Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w.Length > 2 ? Float(w[2]) : 0f);
+                case "show": return Show(Find(w[1]));
+                default: return "unknown command: " + w[0] + "\n";
+            }
+        }
+        catch (CommandException e) { return e.Message + "\n"; }
+    }
+
+    class CommandException : Exception { public CommandException(string m) : base(m) { } }
+
+    static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    public static GameObject Find(string name)
+    {
+        GameObject go = Player.Find(name, true);
+        if (go == null) throw new CommandException("no object named " + name);
+        return go;
+    }
+
+    static string Click(GameObject go)
+    {
+        if (!go.activeInHierarchy) return go.name + " is not active\n";
+        var data = new PointerEventData(EventSystem.current) { pointerPress = go, position = Input.mousePosition };
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+        Player.Frame();
+        return "";
+    }
+
+    static string Set(GameObject go, string value)
+    {
+        if (go.GetComponent<Slider>() is Slider s) s.value = Float(value);
+        else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = bool.Parse(value);
+        else if (go.GetComponent<Dropdown>() is Dropdown d) d.value = int.Parse(value);
+        else if (go.GetComponent<InputField>() is InputField f) { f.ActivateInputField(); f.text = value; f.DeactivateInputField(); }
+        else if (go.GetComponent<Scrollbar>() is Scrollbar b) b.value = Float(value);
+        else return go.name + " has no slider, toggle, dropdown or input field\n";
+        Player.Frame();
+        return "";
+    }
+
+    static string Send(GameObject go, string method, string arg)
+    {
+        go.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
+        Player.Frame();
+        return "";
+    }
+
+    static string Key(KeyCode key, float seconds)
+    {
+        Input.SetKey(key, true);
+        if (seconds > 0) Player.Run(seconds); else Player.Frame();
+        Input.SetKey(key, false);
+        Player.Frame();
+        return "";
+    }
+
+    /// <summary>The texts, values and active/interactable states under an object.</summary>
+    public static string Show(GameObject go)
+    {
+        var sb = new StringBuilder();
+        Show(go.transform, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Show(Transform t, int depth, StringBuilder sb)
+    {
+        GameObject go = t.gameObject;
+        sb.Append(new string(' ', depth * 2)).Append(go.name);
+        if (!go.activeSelf) sb.Append(" [inactive]");
+        foreach (Component c in go.GetComponents<Component>())
+        {
+            switch (c)
+            {
+                case Text x: sb.Append(" text=\"").Append(x.text).Append('"'); break;
+                case TMP_Text x: sb.Append(" text=\"").Append(x.text).Append('"'); break;
+                case Slider x: sb.Append(" slider=").Append(x.value.ToString(CultureInfo.InvariantCulture)); break;
+                case Toggle x: sb.Append(" isOn=").Append(x.isOn); break;
+                case Dropdown x: sb.Append(" dropdown=").Append(x.value).Append(x.options.Count > x.value ? " \"" + x.options[x.value].text + "\"" : ""); break;
+                case InputField x: sb.Append(" input=\"").Append(x.text).Append('"'); break;
+                case Scrollbar x: sb.Append(" scrollbar=").Append(x.value.ToString(CultureInfo.InvariantCulture)); break;
+                case Image x when x.type == Image.Type.Filled: sb.Append(" fill=").Append(x.fillAmount.ToString("0.##", CultureInfo.InvariantCulture)); break;
+                case CanvasGroup x: sb.Append(" alpha=").Append(x.alpha.ToString("0.##", CultureInfo.InvariantCulture)); if (!x.interactable) sb.Append(" [not interactable]"); break;
+            }
+            if (c is Selectable s && !s.interactable) sb.Append(" [not interactable]");
+            if (c is Behaviour b && !b.enabled && !(c is CanvasGroup)) sb.Append(" [" + c.GetType().Name + " disabled]");
+        }
+        sb.Append('\n');
+        foreach (Transform child in t) Show(child, depth + 1, sb);
+    }
+}
