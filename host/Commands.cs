@@ -22,11 +22,11 @@ public static class Commands
             {
                 case "wait": Player.Run(Float(w[1])); return "";
                 case "load": SceneManager.LoadScene(int.Parse(w[1])); Player.Frame(); return "";
-                case "click": return Click(Find(w[1]));
+                case "click": return Click(Find(rest(1)));
                 case "set": return Set(Find(w[1]), rest(2));
                 case "send": return Send(Find(w[1]), w[2], w.Length > 3 ? rest(3) : null);
                 case "key": return Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w.Length > 2 ? Float(w[2]) : 0f);
-                case "show": return Show(Find(w[1]));
+                case "show": return Show(Find(rest(1)));
                 default: return "unknown command: " + w[0] + "\n";
             }
         }

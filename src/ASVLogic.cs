@@ -49,7 +49,7 @@ internal class ASVLogic
 		startup.registerEventHandler(onStartupValueChanged);
 
 		// Let us see if we have a mode control MINVOL_PCT and register ourselves...
-		setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.ModeControlID.MINVOL_PC.ToString()));
+		setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.UnityID.CTL_UID[(int)VentBackend.ModeControlID.MINVOL_PC]));
 
 		updateMVTarget();
 	}
@@ -92,7 +92,7 @@ internal class ASVLogic
 
 	void updateMVPercent()
 	{
-		ControlledParameter mvPercent = m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.ModeControlID.MINVOL_PC.ToString());
+		ControlledParameter mvPercent = m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.UnityID.CTL_UID[(int)VentBackend.ModeControlID.MINVOL_PC]);
 		if (mvPercent != null)
 		{
 			float val = mvPercent.GetCurrentValueFloat();
@@ -130,7 +130,7 @@ internal class ASVLogic
 					break;
 
 				case VentBackend.StartupControlID.ACTIVEMODE:
-					setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.ModeControlID.MINVOL_PC.ToString()));
+					setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.UnityID.CTL_UID[(int)VentBackend.ModeControlID.MINVOL_PC]));
 					updateMVPercent();
 					break;
 			}

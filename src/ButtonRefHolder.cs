@@ -491,7 +491,7 @@ public class ButtonRefHolder : MonoBehaviour
             if (manager.IsParamActive(unity_ID, bIsVirtual))
             {
                 string value = "";
-                ControlledNumberParameter numParam = VentilatorLogic.Instance.parameterLogic.getControlledParameter(unity_ID);
+                ControlledParameter numParam = VentilatorLogic.Instance.parameterLogic.getControlledParameter(unity_ID);
                 value = numParam.GetCurrentEditValueString();
                 if (value != "NID")
                 {

@@ -5,6 +5,10 @@ using UnityEngine;
 /// </summary>
 public enum DeviceEventClass: int {
     /// <summary>
+    /// No class: an event without a record.
+    /// </summary>
+    NONE = -1,
+    /// <summary>
     /// DeviceEvent needs to contain an alarm record.
     /// </summary>
     ALARM = 0,

@@ -37,6 +37,7 @@ public class DeviceAlarmData
     public static int alarmPriorityLow = 1;
     public static int alarmPriorityMedium = 2;
     public static int alarmPriorityHigh = 3;
+    public static class Prio { public static int LOW => alarmPriorityLow; public static int MEDIUM => alarmPriorityMedium; public static int HI => alarmPriorityHigh; }
 
     public static DeviceAlarmData[] Items =
     {
@@ -458,11 +459,11 @@ public abstract class DeviceSettingEvent : DeviceEvent
     public static DeviceEvent CreateModeControChange(ControlledParameter param)
     {
         VentBackend.ModeControlID controlType = (VentBackend.ModeControlID)param.ID;
-        if (controlType >= VentBackend.ModeControlID.LIMIT_MINVOL_HI)
+        if (controlType >= VentBackend.ModeControlID._LIMITS_FIRST)
         {
             return new DeviceLimitSettingEvent(param);
         }
-        else if (controlType >= VentBackend.ModeControlID.RATE)
+        else if (controlType >= VentBackend.ModeControlID._MODECONTROL_FIRST)
         {
             return new ModeControlEvent(param);
         }

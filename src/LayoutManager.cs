@@ -1,6 +1,3 @@
-using Mellador.MPower.AppFacade;
-using Mellador.MPower.Curves;
-using Mellador.MPower.VentilationVariables;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -17,7 +17,7 @@ public class LayoutUITabs : MonoBehaviour{
 		{
 			Field sF = sceneLayoutManager.SelectedField;
 			if (sF != null)
-				ActivateAppropriateTabs(sF.WaveFormsAvailable, sF.TrendsAvailable, sF.TrendsAvailable, sF.DynamicLungAvailable);
+				ActivateAppropriateTabs(sF.WaveFormsAvailable, sF.TrendsAvailable, sF.LoopsAvailable, sF.DynamicLungAvailable);
 
 			// NOW SETUP ACTIVE TAB !!!!!!
 		

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ventilator;
 using VentBackend;
-using VentUtilities;
 
 public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASVStatus, IDeviceEvents {
 
@@ -40,15 +39,15 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
     public MonitorLogic() { 
         if ( MonitorHash == null ) {
             MonitorHash = new Dictionary <string, mdl_outNum_full_set>();
-            for ( mdl_outNum_full_set e = mdl_outNum_full_set.MDL_O_ETCO2; e < mdl_outNum_full_set.NOT_USED_88; e++ ) {
+            for ( mdl_outNum_full_set e = mdl_outNum_full_set.MDL_O_ETCO2; e < mdl_outNum_full_set.MDL_O_FULLSET_NUM; e++ ) {
                 string s = e.ToString();
                 MonitorHash.Add(s, e);
             }      
         }
 
         // create our copy of Params which will be linked to the monitoring system
-        m_Params = new MonitoredParameter[ (int) mdl_outNum_full_set.NOT_USED_88 ];
-        for ( mdl_outNum_full_set each = mdl_outNum_full_set.MDL_O_ETCO2; each < mdl_outNum_full_set.NOT_USED_88; each++ ) {
+        m_Params = new MonitoredParameter[ (int) mdl_outNum_full_set.MDL_O_FULLSET_NUM ];
+        for ( mdl_outNum_full_set each = mdl_outNum_full_set.MDL_O_ETCO2; each < mdl_outNum_full_set.MDL_O_FULLSET_NUM; each++ ) {
             MonitoredParameter P = new MonitoredParameter( each );
             m_Params[ (int) each ] = P;
         }
@@ -190,7 +189,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 
             bool updated = m_rangeSelector.SelectRange(miny, maxy, out m_ymin, out m_ymax);
             if ( (int) m_update < 3 )
-                m_update = ( updated || changeTimeRange ) ? MonitorTrendUpdate.changeRange : MonitorTrendUpdate.newValue;
+                m_update = ( updated || changeTimeRange ) ? MonitorTrendUpdate.redrawAxis : MonitorTrendUpdate.redrawPlots;
             changeTimeRange = false;
         }
 
@@ -511,10 +510,10 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         beginUpdateDeviceEvents();
         try
         {
-	        for ( int i = 0; i < (int) mdl_outNum_full_set.NOT_USED_88; i++ ) { 
+	        for ( int i = 0; i < (int) mdl_outNum_full_set.MDL_O_FULLSET_NUM; i++ ) { 
 	            m_Params[i].SetValue( values[i] );
 	        }
-	        if ( trigger > TriggerType.NewBreath )
+	        if ( trigger > TriggerType.TIME )
             {
                 EventSystemExtension.TriggerSpontBreath();
 	        }
@@ -747,7 +746,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         }
         if (m_asv_targetMinuteVolume != userTargetMinuteVolume) {
             m_asv_targetMinuteVolume = userTargetMinuteVolume;
-            flags |= ASVStatusEvents.TARGET | ASVStatusEvents.MINUTEVOLUMEPLOT;
+            flags |= ASVStatusEvents.TARGET | ASVStatusEvents.MINUTEVOLUME;
         }
         if (m_asv_targetRate != userTargetRate || m_asv_targetVolume != userTargetVolume) {
             m_asv_targetRate = userTargetRate;

@@ -1252,7 +1252,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         if (modeID != m_activeMode.ModeID)
         {
             var targetIBW = m_Controls[(int)ModeControlID.IBW].GetValue();
-            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
             {
                 m_Controls[(int)id].BeginPreset(m_timingPhilosophy, modeID, targetIBW);
             }
@@ -1263,7 +1263,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             finally
             {
                 m_presetMode.ModeID = modeID;
-                for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+                for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
                 {
                     m_Controls[(int)id].FinalizePreset(m_timingPhilosophy, modeID);
                 }
@@ -1293,7 +1293,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         {
             m_presetMode.ModeID = m_activeMode.ModeID;
             // [now can revert to all controls' active modes]
-            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
             {
                 m_Controls[(int)id].CancelPreset();
             }
@@ -1421,7 +1421,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         float pressureRaise = m_Controls[(int)ModeControlID.PVRAISE_MBARPERSEC].GetCurrentEditValueFloat();
         float plateau = m_Controls[(int)ModeControlID.PVPAUSE_SEC].GetCurrentEditValueFloat();
         var totalSec = plateau + Mathf.Max(0.0f, (top - start) / pressureRaise) + Mathf.Max(0.0f, (top - end) / pressureRaise);
-        m_InfoParams[(int)InfoParameterID.PVMANEUVER_TIME].SetValue(totalSec);
+        m_InfoParams[(int)InfoParameterID.T_PVMANEUVER].SetValue(totalSec);
     }
 
     private void updateInfoParams()
@@ -1554,12 +1554,12 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             default:
                 break;
         }
-        m_InfoParams[(int)InfoParameterID.MINUTE_VOLUME].SetValue(MinVol);
-        m_InfoParams[(int)InfoParameterID.VT_PER_IBW].SetValue(VtPerIBW);
+        m_InfoParams[(int)InfoParameterID.MINVOL].SetValue(MinVol);
+        m_InfoParams[(int)InfoParameterID.VT_P_KG].SetValue(VtPerIBW);
         m_InfoParams[(int)InfoParameterID.RATE].SetValue(pRate);
-        m_InfoParams[(int)InfoParameterID.TI].SetValue(Iti);
-        m_InfoParams[(int)InfoParameterID.TE].SetValue(Eti);
-        m_InfoParams[(int)InfoParameterID.PAUSE_TIME].SetValue(TCpap);
+        m_InfoParams[(int)InfoParameterID.T_INSP].SetValue(Iti);
+        m_InfoParams[(int)InfoParameterID.T_EXP].SetValue(Eti);
+        m_InfoParams[(int)InfoParameterID.T_PAUSE].SetValue(TCpap);
         m_InfoParams[(int)InfoParameterID.T_LOW].SetValue(TLow);
         m_InfoParams[(int)InfoParameterID.I_2_E].SetValue(IERatio);
     }
@@ -1655,7 +1655,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         }
         m_activeMode.ModeID = modeID;
         ((ControlledEnumParameter)m_Controls[(int)ModeControlID.ACTIVEMODE]).SetValue((int)modeID);
-        for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+        for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[(int)id].ActivateMode();
         }
@@ -1705,7 +1705,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
     //=============================
     protected void beginUpdateControls()
     {
-        for (int id = (int)ModeControlID._STARTUP_COUNT; id < (int)ModeControlID._MODE_COUNT; id++)
+        for (int id = (int)ModeControlID._STARTUP_COUNT; id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[id].beginUpdate();
         }
@@ -1717,7 +1717,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
     //=============================
     protected void endUpdateControls()
     {
-        for (int id = (int)ModeControlID._STARTUP_COUNT; id < (int)ModeControlID._MODE_COUNT; id++)
+        for (int id = (int)ModeControlID._STARTUP_COUNT; id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[id].endUpdate();
         }
@@ -1733,11 +1733,11 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         beginUpdateControls();
         try
         {
-            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
             {
                 m_Controls[(int)id].RevertToDefaultValue(m_presetMode.ModeID, targetIBW);
             }
-            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+            for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
             {
                 m_Controls[(int)id].ReloadDynamicLimits(m_timingPhilosophy, m_presetMode.ModeID);
             }
@@ -1765,7 +1765,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             try
             {
                 RevertToDefaultValues();
-                for (int id = (int)ModeControlID._FIRST; id < (int)ModeControlID._MODE_COUNT; id++)
+                for (int id = (int)ModeControlID._FIRST; id < (int)ModeControlID._COUNT; id++)
                 {
                     m_Controls[id].SetStandby(true);
                 }
@@ -1789,7 +1789,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             m_monitor.beginUpdateDeviceEvents();
             try
             {
-                for (int id = (int)ModeControlID._FIRST; id < (int)ModeControlID._MODE_COUNT; id++)
+                for (int id = (int)ModeControlID._FIRST; id < (int)ModeControlID._COUNT; id++)
                 {
                     m_Controls[id].SetStandby(false);
                 }
@@ -1872,7 +1872,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         UnityID.Initialize();
         if (!UnityID.ControlsHash.ContainsKey("Vt"))
             UnityID.ControlsHash.Add("Vt", ModeControlID.VT_ML);
-        m_Controls = new ControlledParameter[(int)ModeControlID._MODE_COUNT];
+        m_Controls = new ControlledParameter[(int)ModeControlID._COUNT];
         m_activeMode = new VentilationMode(this, false);
         m_presetMode = new VentilationMode(this, true);
         _createControls();
@@ -1882,7 +1882,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         m_Controls[(int)ModeControlID.BACKUP_I_2_E] = new ControlledBackupParameter(ModeControlID.BACKUP_I_2_E, m_Controls[(int)ModeControlID.I_2_E]);
         m_Controls[(int)ModeControlID.BACKUP_VT_ML] = new ControlledBackupParameter(ModeControlID.BACKUP_VT_ML, m_Controls[(int)ModeControlID.VT_ML]);
 
-        m_Controls[(int)ModeControlID.PATIENT].SetValue(0);
+        m_Controls[(int)ModeControlID.PATIENTMODE].SetValue(0);
         m_Controls[(int)ModeControlID.ACTIVEMODE].SetValue((int)VentModeID.APVSIMV);
         m_Controls[(int)ModeControlID.LOUDNESS_CONTROL].SetHidden(true);
         m_patientModel.initAutoset(this);
@@ -1892,16 +1892,16 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         VentModeID virtualMode = active.ModeID = (VentModeID)m_Controls[(int)ModeControlID.ACTIVEMODE].GetCurrentValueInt();
         VentModeID activeMode = preset.ModeID = virtualMode;
         var targetIBW = m_Controls[(int)ModeControlID.IBW].GetValue();
-        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[(int)id].BeginPreset(m_timingPhilosophy, activeMode, targetIBW);
         }
-        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[(int)id].FinalizePreset(m_timingPhilosophy, activeMode);
         }
         
-        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+        for (ModeControlID id = ModeControlID._FIRST; (int)id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[(int)id].ActivateMode();
         }
@@ -1924,7 +1924,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
         {
             m_Controls[(int)id].registerEventHandler(onStartupControlChanged);
         }
-        for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._MODE_COUNT; id++)
+        for (ModeControlID id = ModeControlID._STARTUP_COUNT; (int)id < (int)ModeControlID._COUNT; id++)
         {
             m_Controls[(int)id].registerEventHandler(onModeControlChanged);
         }
@@ -2179,7 +2179,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
                     break;
                 case ModeControlID.RATE_BPM:
                     m_Controls[(int)ModeControlID.TI_SEC].ReloadDynamicLimits(m_timingPhilosophy, mode);
-                    m_Controls[(int)ModeControlID.PRAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
+                    m_Controls[(int)ModeControlID.RAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.I_2_E].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.VT_ML].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.PLATEAU_PC].ReloadDynamicLimits(m_timingPhilosophy, mode);
@@ -2190,14 +2190,14 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
 
                 case ModeControlID.TI_SEC:
                     m_Controls[(int)ModeControlID.RATE_BPM].ReloadDynamicLimits(m_timingPhilosophy, mode);
-                    m_Controls[(int)ModeControlID.PRAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
+                    m_Controls[(int)ModeControlID.RAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.VT_ML].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.PLATEAU_PC].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     break;
 
                 case ModeControlID.I_2_E:
                     m_Controls[(int)ModeControlID.RATE_BPM].ReloadDynamicLimits(m_timingPhilosophy, mode);
-                    m_Controls[(int)ModeControlID.PRAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
+                    m_Controls[(int)ModeControlID.RAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.VT_ML].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.PLATEAU_PC].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     break;
@@ -2237,7 +2237,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
 
                 case ModeControlID.PHIGH_DUOPAP_MBAR:
                     m_Controls[(int)ModeControlID.PEEP_MBAR].ReloadDynamicLimits(m_timingPhilosophy, mode);
-                    m_Controls[(int)ModeControlID.PRAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
+                    m_Controls[(int)ModeControlID.RAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     break;
 
                 case ModeControlID.PEAK_FLOW:
@@ -2255,7 +2255,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
 
                 case ModeControlID.THOCH_SEC:
                     m_Controls[(int)ModeControlID.RATE_BPM].ReloadDynamicLimits(m_timingPhilosophy, mode);
-                    m_Controls[(int)ModeControlID.PRAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
+                    m_Controls[(int)ModeControlID.RAMP_MS].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     m_Controls[(int)ModeControlID.APRTLOW_SEC].ReloadDynamicLimits(m_timingPhilosophy, mode);
                     break;
 

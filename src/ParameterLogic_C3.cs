@@ -112,6 +112,7 @@ public class ParameterLogic_C3 : ParameterLogic
         m_Controls[74 /* SpO2_low */] = new Gen_CpSpO2_low().init("SpO2_low", 74, 32766u, m_Controls, "SpO2 (low)", "", "%");
         m_Controls[75 /* Pulse_high */] = new Gen_CpPulse_high().init("Pulse_high", 75, 32766u, m_Controls, "Pulse (high)", "", "1/min");
         m_Controls[76 /* Pulse_low */] = new Gen_CpPulse_low().init("Pulse_low", 76, 32766u, m_Controls, "Pulse (low)", "", "1/min");
+        m_Controls[77 /* Cuff_Pressure_max */] = new CpCuff_Pressure_max().init("Cuff_Pressure_max", 77, 0u, m_Controls, "Cuff pressure (max)", "LM_LanguageID_Label_PtIntellicuff", "mbar"); // C3 has no cuff pressure: active in no mode
     }
 
     /// <summary>

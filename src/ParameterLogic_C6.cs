@@ -115,7 +115,7 @@ public class ParameterLogic_C6 : ParameterLogic
         m_Controls[74] =   new Gen_CpSpO2_low().init( "SpO2_low",74, 32766u, m_Controls, "SpO2 (low)", "", "%");
         m_Controls[75] =   new Gen_CpPulse_high().init( "Pulse_high",75, 32766u, m_Controls, "Pulse (high)", "", "1/min");
         m_Controls[76] =   new Gen_CpPulse_low().init( "Pulse_low",76, 32766u, m_Controls, "Pulse (low)", "", "1/min");
-        m_Controls[77] =   new Gen_CpCuff_Pressure_max().init( "Cuff_Pressure_max",72, 30718u, m_Controls, "PEEP", "LM_LanguageID_Label_PtIntellicuff", "mbar");
+        m_Controls[77] =   new Gen_CpCuff_Pressure_max().init( "Cuff_Pressure_max",77, 30718u, m_Controls, "Cuff pressure (max)", "LM_LanguageID_Label_PtIntellicuff", "mbar");
     }
 
     /// <summary>

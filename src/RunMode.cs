@@ -9,5 +9,7 @@ using UnityEngine;
 public enum RunMode
 {
     Standby = 0,
-    Running
+    Running,
+    Off,
+    Ignored
 }

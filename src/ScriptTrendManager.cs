@@ -44,6 +44,8 @@ public class TrendManager : MonoBehaviour
 
 			if (def.ControlName.Equals("Pcuff"))
 			{
+				// No monitored trend: an empty trend keeps the list indexed like the definitions
+				m_trends.Add(null);
 				TrendKeyValuePair pair = new TrendKeyValuePair("Pcuff", new List<List<float>>());
 				list_trendValueDataPoints.Add(pair);
 			}
@@ -80,6 +82,10 @@ public class TrendManager : MonoBehaviour
 
 
 				m_trends.Add(m);
+				if (m == null)
+				{
+					continue;
+				}
 
 				// Create the list for storing the trend data in form of trendkeyvalue
 				string _temp = m.getParameters()[0].UnityID;
@@ -90,6 +96,10 @@ public class TrendManager : MonoBehaviour
 
 				TrendKeyValuePair trendKeyValuePair = new TrendKeyValuePair(_temp, new List<List<float>>());
 				list_trendValueDataPoints.Add(trendKeyValuePair);
+			}
+			else
+			{
+				m_trends.Add(null);
 			}
 		}
 	}
@@ -208,7 +218,13 @@ public class TrendManager : MonoBehaviour
 			return;
 		}
 
-		MonitorTrendUpdate u = m_trends[0].GetUpdate();
+		// All trends are updated together; the first one that exists tells when
+		IMonitorTrend first = m_trends.Find(t => t != null);
+		if (first == null){
+			return;
+		}
+
+		MonitorTrendUpdate u = first.GetUpdate();
 		if (!u.Equals(MonitorTrendUpdate.nop))
 		{
 			if (u.Equals(MonitorTrendUpdate.redrawAxis))
@@ -223,6 +239,9 @@ public class TrendManager : MonoBehaviour
 			{
 				foreach (IMonitorTrend m in m_trends)
 				{
+					if (m == null){
+						continue;
+					}
 					IMonitorTrendPlots p = m.getPlots();
 					float xmin = 0;
 					float[] ymin;
@@ -304,7 +323,7 @@ public class TrendManager : MonoBehaviour
 			}
 		}
 
-		m_trends[0].SetUpdate(MonitorTrendUpdate.nop);
+		first.SetUpdate(MonitorTrendUpdate.nop);
 	}
 
 	public List<List<float>> GetTrendData(string key)

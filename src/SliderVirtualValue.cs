@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Quasavel.Managers;
 
 public class SliderVirtualValue : MonoBehaviour
 {
@@ -20,7 +19,7 @@ public class SliderVirtualValue : MonoBehaviour
 	public void DisplayText(bool bypass = false)
 	{
 		b_isCompliance = bypass;
-		if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Running) | bypass)
+		if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Running) | bypass)
 		{
 			txt_realValue.enabled = false;
 			if (!txt_virtualValue)

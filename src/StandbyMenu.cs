@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Quasavel.Events;
 
 public class StandbyMenu : MonoBehaviour
 {
@@ -33,14 +32,14 @@ public class StandbyMenu : MonoBehaviour
 	{
 		if (b_isSideMenu)
 		{
-			if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Standby))
+			if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Standby))
 			{
 				cgr_myCanvasGroup.alpha = 1;
 			}
 		}
 		else
 		{
-			if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Standby))
+			if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Standby))
 			{
 				cgr_myCanvasGroup.alpha = 0;
 			}
@@ -51,14 +50,14 @@ public class StandbyMenu : MonoBehaviour
 	{
 		if (b_isSideMenu)
 		{
-			if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Standby))
+			if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Standby))
 			{
 				cgr_myCanvasGroup.alpha = 0;
 			}
 		}
 		else
 		{
-			if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Standby))
+			if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Standby))
 			{
 				cgr_myCanvasGroup.alpha = 1;
 			}

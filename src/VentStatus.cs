@@ -138,7 +138,7 @@ public class VentStatus : MonoBehaviour
 	{
 		while (true)
 		{
-			if (VentilatorLogic.Instance.RunModeActive.Equals(Quasavel.ArduinoPipeline.RunMode.Running))
+			if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Running))
 			{
 				int withinRangeCount = 0;
 				bool b_allActive = true; ;

@@ -7,7 +7,7 @@ public class InfoParameter : IndicatedParameter
     {
     }
 
-    public InfoParameter(VentBackend.InfoParameterID id)
+    public InfoParameter(InfoParameterID id)
         : base((int)id, ID_2_UNIT[(int)id])
     {
         this.Name = id.ToString();

@@ -45,7 +45,13 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Player.AllObjects(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Player.AllObjects(type, false).ToArray(); }
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] found = Player.AllObjects(type, false).ToArray();
+            Array typed = Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return (Object[])typed;
+        }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Player.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Player.Clone(original, parent); }

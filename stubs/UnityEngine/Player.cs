@@ -363,6 +363,7 @@ namespace UnityEngine
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
                     object value = null;
+                    if (typeof(Object).IsAssignableFrom(ft) && ft.Assembly != typeof(Player).Assembly) continue;
                     if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
                     {
                         GameObject child = new GameObject(f.Name);

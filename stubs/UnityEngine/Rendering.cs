@@ -31,6 +31,8 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
         public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
+        public Color32[] GetPixels32() { return Array.ConvertAll(m_pixels, c => (Color32)c); }
+        public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
         /// <summary>Decodes a PNG, BMP or JPEG file's bytes (through ImageSharp); rows bottom-up as in Unity.</summary>
         public bool LoadImage(byte[] data)
         {
@@ -77,11 +79,18 @@ namespace UnityEngine
         public static RenderTexture active;
         public int depth;
         public int antiAliasing = 1;
+        public bool useMipMap, autoGenerateMips = true;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public bool Create() { return true; }
         public void Release() { }
         public bool IsCreated() { return true; }
         public void DiscardContents() { }
+    }
+
+    /// <summary>Copies nothing: the stand-in keeps no pixels on the graphics card.</summary>
+    public static class Graphics
+    {
+        public static void CopyTexture(Texture src, Texture dst) { }
     }
 
     public class Sprite : Object
@@ -165,6 +174,7 @@ namespace UnityEngine
         public int cullingMask = -1;
         public float depth;
         public Rect rect = new Rect(0, 0, 1, 1);
+        public int targetDisplay;
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         /// <summary>Renders nothing: the stand-in has no renderer.</summary>
@@ -203,6 +213,12 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
         public void UnPause() { isPlaying = clip != null; }
+    }
+
+    /// <summary>The displays: the stand-in has one.</summary>
+    public class Display
+    {
+        public static Display[] displays = { new Display() };
     }
 
     public struct Resolution

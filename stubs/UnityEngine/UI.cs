@@ -346,6 +346,7 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder;
+        public int targetDisplay;
         public bool overrideSorting;
         public RenderMode renderMode;
         public Camera worldCamera;

@@ -1,0 +1,21 @@
+using UnityEngine;
+using VentBackend;
+
+/// <summary>
+/// Tells whether the active (or, with bIsVirtual, the previewed) ventilation mode falls back to an
+/// apnea backup mode.
+/// </summary>
+public class GetBackUpMode : MonoBehaviour
+{
+	public bool bIsVirtual;
+
+	public bool ModeHasBackUpMode()
+	{
+		if (VentilatorLogic.Instance == null || VentilatorLogic.Instance.parameterLogic == null)
+			return false;
+
+		ParameterLogic pl = VentilatorLogic.Instance.parameterLogic;
+		VentModeID mode = bIsVirtual ? pl.GetVirtualModeID() : pl.GetCurrentModeID();
+		return mode.BackupMode() != VentModeID.VOID;
+	}
+}

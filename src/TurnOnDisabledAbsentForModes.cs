@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Beside a <see cref="ButtonRefList"/>: the parameter buttons listed here stay on screen when the
+/// mode does not have them, shown disabled (greyed, not clickable) instead of hidden.
+/// </summary>
+public class TurnOnDisabledAbsentForModes : MonoBehaviour
+{
+	[SerializeField]
+	private List<ButtonRefHolder> list_buttonsToShowDisabled = new List<ButtonRefHolder>();
+
+	private bool b_recheck = false;
+
+	void OnEnable()
+	{
+		EventSystemExtension.ModeChange.AddListener(OnModeChange);
+	}
+
+	void OnDisable()
+	{
+		EventSystemExtension.ModeChange.RemoveListener(OnModeChange);
+	}
+
+	// ButtonRefList hides the absent buttons in its own ModeChange listener: turn them on after it.
+	private void OnModeChange()
+	{
+		b_recheck = true;
+	}
+
+	void LateUpdate()
+	{
+		if (b_recheck)
+		{
+			b_recheck = false;
+			CallAfterButtonList();
+		}
+	}
+
+	/// <summary>Called by ButtonRefList once it has hidden the buttons that the mode does not have.</summary>
+	public void CallAfterButtonList()
+	{
+		foreach (ButtonRefHolder BRH in list_buttonsToShowDisabled)
+		{
+			if (BRH == null || BRH.PermantentlyOff || BRH.gameObject.activeSelf)
+				continue;
+
+			BRH.gameObject.SetActive(true);
+
+			Button btn = BRH.gameObject.GetComponent<Button>();
+			if (btn != null)
+				btn.interactable = false;
+			BRH.ToggleEnabled(false);
+		}
+	}
+}
