@@ -333,7 +333,11 @@ namespace VentBackend
 
         public void initAutoset(IPatientModelAutoset autoSet)
         {
+            // the settings take over the patient's gender, height and IBW, from which they preset their defaults
             m_Autoset = autoSet;
+            m_Autoset.beginUpdate();
+            m_Autoset.setStartupParameters(m_Gender, m_Height_cm, IBW);
+            m_Autoset.endUpdate();
         }
 
         public int beginInspiration(TriggerType trigger, bool VolumeControlled, float Rate, float Peep, float Pinsp_or_Vt, float FiO2, float I2E)
