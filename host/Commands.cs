@@ -25,8 +25,8 @@ public static class Commands
                 case "click": return Click(Find(rest(1)));
                 case "set": return Set(Find(w[1]), rest(2));
                 case "send": return Send(Find(w[1]), w[2], w.Length > 3 ? rest(3) : null);
-                case "key": return Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w.Length > 2 ? Float(w[2]) : 0f);
-                case "show": return Show(Find(rest(1)));
+                case "key": return Key(w[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray(), w.Length > 2 ? Float(w[2]) : 0f);
+                case "show": return rest(1) == "OnGUI" ? string.Concat(GUI.drawnTexts.Select(t => t + "\n")) : Show(Find(rest(1)));
                 default: return "unknown command: " + w[0] + "\n";
             }
         }
@@ -74,11 +74,11 @@ public static class Commands
         return "";
     }
 
-    static string Key(KeyCode key, float seconds)
+    static string Key(KeyCode[] keys, float seconds)
     {
-        Input.SetKey(key, true);
+        foreach (KeyCode key in keys) Input.SetKey(key, true);
         if (seconds > 0) Player.Run(seconds); else Player.Frame();
-        Input.SetKey(key, false);
+        foreach (KeyCode key in keys) Input.SetKey(key, false);
         Player.Frame();
         return "";
     }

@@ -1,7 +1,8 @@
 /*
- * The user level each lockable feature needs, as the scene sets it. AccessLevelLock asks it for
- * the level of its feature. NONE is the feature of a lock that guards nothing: it needs no level
- * (UserAccessLevel.NONE), which AccessLevelLock lets through when no user management is present.
+ * The user level each lockable feature needs (the scenario catalogue, the compliance editor), as
+ * the scene sets it. AccessLevelLock asks it for the level of its feature. NONE is the feature of a
+ * lock that guards nothing: it needs no level (UserAccessLevel.NONE), which AccessLevelLock lets
+ * through when no user management is present.
  */
 using System;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ using UnityEngine;
 
 public class FeatureAccessLevel : MonoBehaviour
 {
-    public enum FeatureID { NONE }
+    public enum FeatureID { NONE, ScenarioCatalogue, ComplianceEditor }
 
     [Serializable]
     public class FeatureLevel

@@ -273,13 +273,22 @@ namespace UnityEngine
         public static BatteryStatus batteryStatus { get { return BatteryStatus.Unknown; } }
     }
 
-    /// <summary>Immediate-mode GUI: calls are accepted, nothing is drawn.</summary>
+    /// <summary>Immediate-mode GUI: calls are accepted, nothing is drawn; the texts of the last frame are kept.</summary>
     public static class GUI
     {
         public static Color color = Color.white;
-        public static void Label(Rect position, string text) { }
-        public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
+        static int s_frame = -1;
+        static readonly System.Collections.Generic.List<string> s_texts = new System.Collections.Generic.List<string>();
+        /// <summary>Host: the label and box texts drawn by OnGUI in the last frame.</summary>
+        public static string[] drawnTexts { get { return s_frame == Time.frameCount ? s_texts.ToArray() : new string[0]; } }
+        static void Keep(string text)
+        {
+            if (s_frame != Time.frameCount) { s_frame = Time.frameCount; s_texts.Clear(); }
+            if (!string.IsNullOrEmpty(text)) s_texts.Add(text);
+        }
+        public static void Label(Rect position, string text) { Keep(text); }
+        public static void Box(Rect position, string text) { Keep(text); }
+        public static bool Button(Rect position, string text) { Keep(text); return false; }
     }
 
     public static class JsonUtility
