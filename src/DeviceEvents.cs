@@ -309,9 +309,9 @@ public class DeviceEventLogManager : MonoBehaviour
             {
                 foreach (DeviceEvent de in tempTimeToEvent[ts])
                 {
-                    if (alarmCheck.ContainsKey(de))
+                    if (de is DeviceAlarm)
                     {
-                        DeviceAlarm da = alarmCheck[de];
+                        DeviceAlarm da = (DeviceAlarm)de;
                         if (!deviceAlarmToText.ContainsKey(da))
                         {
                             CreateNewAlarmEventEntry(da);

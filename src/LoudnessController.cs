@@ -43,7 +43,7 @@ public class LoudnessController : MonoBehaviour
         }
     }
 
-    private void Start()
+    private void OnEnable()
     {
         CheckCurrentVolume();
     }

@@ -791,7 +791,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         public static int MAX_ITEM_COUNT = 200;
         public T logEvent(T evt) {
             if (this.Count >= MAX_ITEM_COUNT) {
-                for (int i = Count - 2; i >= 0; i--) {
+                for (int i = 0; i < Count - 1; i++) {
                     this[i] = this[i + 1];
                 }
                 this[Count - 1] = evt;
