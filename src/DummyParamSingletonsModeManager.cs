@@ -362,7 +362,7 @@ public class DummyParamSingletonsModeManager
                     }
 
                 }
-                else if (GlobalVariables.activeControl.HasSoftLimit &&
+                else if (GlobalVariables.activeControl && GlobalVariables.activeControl.HasSoftLimit &&
                     GlobalVariables.activeControl.UpToDown && GlobalVariables.activeControl.IsSoftLimitActive)
                 {
                     float currentValue = param.GetCurrentEditValueFloat();

@@ -513,7 +513,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 	        for ( int i = 0; i < (int) mdl_outNum_full_set.MDL_O_FULLSET_NUM; i++ ) { 
 	            m_Params[i].SetValue( values[i] );
 	        }
-	        if ( trigger > TriggerType.TIME )
+	        if ( trigger > TriggerType.PATIENT_CYCLE )
             {
                 EventSystemExtension.TriggerSpontBreath();
 	        }

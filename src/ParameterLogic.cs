@@ -532,7 +532,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
                 float tip = m_siblings[(int)ModeControlID.TIP_SEC].GetCurrentEditValueFloat();
                 float megaQPeak = m_siblings[(int)ModeControlID.PEAK_FLOW].GetCurrentValueFloat() * 100.0f / 6.0f; // cL/min
 
-                float fact = Mathf.Min(0.8f, Mathf.Max(0.2f, 0.2f * Mathf.Max(maxT, 4.0f))); // expiration time
+                float fact = Mathf.Min(0.8f, Mathf.Max(0.2f, 0.2f * Mathf.Min(maxT, 4.0f))); // expiration time
                 float tmaxmin = maxT - fact - tip;
                 tmin = 0.1f * megaQPeak / tflowfactor;
                 tmax = tmaxmin * megaQPeak / tflowfactor;
