@@ -301,17 +301,20 @@ public static partial class Scenes
         hot.gameObject.AddComponent<SliderInterface>().Set("myHotBtnControl", hot);
         hot.gameObject.AddComponent<InactiveButtonWhenHotControl>().buttonToDeactivate = modesButton;
 
-        // Patient height in the standby menu, stepped by its plus and minus buttons
+        // Patient height and gender in the standby menu, stepped by their plus and minus buttons
         Transform standby = canvas.Find("StandbyMenu");
-        ButtonRefHolder height = AddParamButton(standby, "Height_cm", "LM_LanguageID_Label_PtUnitscm", uint.MaxValue, false);
-        ParamControl heightControl = height.gameObject.AddComponent<ParamControl>();
-        foreach (string step in new[] { "Plus", "Minus" })
+        foreach (string id in new[] { "Height_cm", "Gender" })
         {
-            ChangePatientParamByID change = Add<ChangePatientParamByID>("Height" + step, standby);
-            change.myBRH = height;
-            change.myPM = heightControl;
-            Button b = change.gameObject.AddComponent<Button>();
-            b.onClick.AddListener(step == "Plus" ? (UnityAction)change.IncreaseByID : change.DecreaseByID);
+            ButtonRefHolder patient = AddParamButton(standby, id, id == "Gender" ? "" : "LM_LanguageID_Label_PtUnitscm", uint.MaxValue, false);
+            ParamControl patientControl = patient.gameObject.AddComponent<ParamControl>();
+            foreach (string step in new[] { "Plus", "Minus" })
+            {
+                ChangePatientParamByID change = Add<ChangePatientParamByID>(id.Split('_')[0] + step, standby);
+                change.myBRH = patient;
+                change.myPM = patientControl;
+                Button b = change.gameObject.AddComponent<Button>();
+                b.onClick.AddListener(step == "Plus" ? (UnityAction)change.IncreaseByID : change.DecreaseByID);
+            }
         }
 
         // Tools: inspiratory and expiratory hold (held down they hold, released they end) and the P/V tool
