@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - s_levelLoad; } }
         public static int frameCount { get; private set; }
         static float s_levelLoad;
 
@@ -45,18 +44,12 @@ namespace UnityEngine
             if (!down && s_held.Remove(key)) s_up.Add(key);
         }
         /// <summary>Host: sets an axis such as "Mouse ScrollWheel" for the next frame.</summary>
-        public static void SetAxis(string axis, float value) { s_axes[axis] = value; }
         internal static void EndFrame() { s_down.Clear(); s_up.Clear(); s_axes.Clear(); }
 
         public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static float GetAxis(string axis) { return s_axes.TryGetValue(axis, out float v) ? v : 0f; }
-        public static bool anyKey { get { return s_held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_down.Count > 0; } }
     }
 
     public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor, LinuxEditor, Android, IPhonePlayer, WebGLPlayer }
@@ -70,8 +63,6 @@ namespace UnityEngine
         public static string productName = "Simulator";
         public static string version = "1.0";
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static int targetFrameRate = -1;
         public static readonly List<string> openedUrls = new List<string>();
         public static bool quitRequested { get; private set; }
 
@@ -88,16 +79,13 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public static class PlayerPrefs
@@ -134,13 +122,8 @@ namespace UnityEngine
         static void Set(string key, string value) { Values[key] = value; Save(); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
@@ -166,7 +149,6 @@ namespace UnityEngine
         }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Player.AllObjects(typeof(T), true).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Player.AllObjects(type, true).ToArray(); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
     }
 
     public class TextAsset : Object
@@ -181,7 +163,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float m_Seconds;
@@ -237,13 +218,11 @@ namespace UnityEngine
         internal volatile bool m_done;
         public bool isDone { get { return m_done; } }
         public float progress { get { return m_done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { m_done = true; completed?.Invoke(this); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
@@ -256,7 +235,5 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 }

@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
     public class UIBehaviour : MonoBehaviour
@@ -25,7 +20,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() { used = true; }
     }
@@ -36,11 +30,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public InputButton button;
         public Vector2 position, delta, pressPosition, scrollDelta;
-        public int clickCount = 1;
-        public float clickTime;
         public GameObject pointerPress, pointerEnter, rawPointerPress, pointerDrag;
-        public bool dragging;
-        public bool eligibleForClick = true;
     }
 
     public class EventSystem : UIBehaviour
@@ -48,10 +38,8 @@ namespace UnityEngine.EventSystems
         static EventSystem s_current;
         public static EventSystem current { get { return s_current != null ? s_current : (s_current = FindObjectOfType<EventSystem>()); } set { s_current = value; } }
         public GameObject currentSelectedGameObject { get; private set; }
-        public bool alreadySelecting { get { return false; } }
         public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
-        public bool IsPointerOverGameObject() { return false; }
     }
 
     public static class ExecuteEvents
@@ -60,7 +48,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
         public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
         public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
-        public static EventFunction<IScrollHandler> scrollHandler = (h, d) => h.OnScroll((PointerEventData)d);
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy) return false;

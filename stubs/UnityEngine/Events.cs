@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> m_listeners = new List<Delegate>();
         public void RemoveAllListeners() { m_listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         protected void Raise(params object[] args)
         {
             foreach (Delegate d in m_listeners.ToArray())

@@ -45,8 +45,6 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string url) { return new UnityWebRequest(url, "GET"); }
-        public static UnityWebRequest Post(string url, WWWForm form) { return new UnityWebRequest(url, "POST") { uploadHandler = new UploadHandlerRaw(form.data) { contentType = form.contentType } }; }
-        public static UnityWebRequest Post(string url, string data) { return new UnityWebRequest(url, "POST") { uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(data)) { contentType = "application/x-www-form-urlencoded" } }; }
         public static void ClearCookieCache() { }
         public void SetRequestHeader(string name, string value) { m_headers[name] = value; }
 
@@ -163,6 +161,5 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed: " + message); }
     }
 }

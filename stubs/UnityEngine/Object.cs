@@ -16,7 +16,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_id; }
         public override int GetHashCode() { return m_id; }
@@ -68,7 +67,6 @@ namespace UnityEngine
         internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.m_id = ++s_nextId; o.m_destroyed = false; return o; }
     }
 
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     public sealed class GameObject : Object
     {
@@ -102,7 +100,6 @@ namespace UnityEngine
                 return !m_destroyed;
             }
         }
-        public bool isStatic { get; set; }
         public UnityEngine.SceneManagement.Scene scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene(); } }
 
         public void SetActive(bool value)
@@ -112,7 +109,6 @@ namespace UnityEngine
             Player.RefreshActive(this);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -180,7 +176,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) { return Player.Find(name); }
         public static GameObject FindGameObjectWithTag(string tag) { return Player.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Player.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.tag == tag).ToArray(); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -192,7 +187,6 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-        public bool CompareTag(string t) { return m_gameObject.tag == t; }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
@@ -227,7 +221,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool m_awoken, m_started, m_onEnabled;
-        public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -239,15 +232,12 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Player.StopCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Player.StopCoroutine(this, routine); }
         public void StopCoroutine(string methodName) { Player.StopCoroutine(this, methodName); }
-        public void StopAllCoroutines() { Player.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.Invoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Player.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
         public bool IsInvoking(string methodName) { return Player.IsInvoking(this, methodName); }
         public bool IsInvoking() { return Player.IsInvoking(this, null); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -5,7 +5,6 @@ using System;
 namespace UnityEngine
 {
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
@@ -13,7 +12,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
         public int anisoLevel;
     }
 
@@ -29,7 +27,6 @@ namespace UnityEngine
         }
         public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
         public Color32[] GetPixels32() { return Array.ConvertAll(m_pixels, c => (Color32)c); }
         public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
@@ -83,7 +80,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
         public void DiscardContents() { }
     }
 
@@ -111,12 +107,9 @@ namespace UnityEngine
     {
         public Shader shader;
         public Color color = Color.white;
-        public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; }
         public bool SetPass(int pass) { return true; }
-        public void SetColor(string name, Color value) { if (name == "_Color") color = value; }
-        public void SetFloat(string name, float value) { }
     }
 
     /// <summary>Immediate-mode drawing: calls are accepted, nothing is drawn.</summary>
@@ -126,22 +119,18 @@ namespace UnityEngine
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
         public static void Color(Color c) { }
         public static void PushMatrix() { }
         public static void PopMatrix() { }
-        public static void LoadOrtho() { }
         public static void LoadPixelMatrix() { }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void Viewport(Rect pixelRect) { }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material material;
-        public Material sharedMaterial;
         public int sortingOrder;
     }
 
@@ -149,14 +138,8 @@ namespace UnityEngine
     {
         Vector3[] m_positions = new Vector3[0];
         public int positionCount { get { return m_positions.Length; } set { Array.Resize(ref m_positions, value); } }
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
-        public Color startColor = UnityEngine.Color.white, endColor = UnityEngine.Color.white;
-        public bool useWorldSpace = true;
         public bool loop;
-        public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_positions[index]; }
         public void SetPositions(Vector3[] positions) { m_positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { Array.Copy(m_positions, positions, Math.Min(positions.Length, m_positions.Length)); return m_positions.Length; }
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -166,28 +149,20 @@ namespace UnityEngine
         public static Camera main { get { return FindObjectsOfType<Camera>() is Camera[] all && all.Length > 0 ? Array.Find(all, c => c.tag == "MainCamera") ?? all[0] : null; } }
         public RenderTexture targetTexture;
         public float fieldOfView = 60f;
-        public float orthographicSize = 5f;
-        public bool orthographic;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public Color backgroundColor = Color.black;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
         public float depth;
         public Rect rect = new Rect(0, 0, 1, 1);
         public int targetDisplay;
-        public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         /// <summary>Renders nothing: the stand-in has no renderer.</summary>
         public void Render() { }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
     public class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
 
@@ -195,7 +170,6 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public int frequency = 44100;
-        public int channels = 1;
     }
 
     public sealed class AudioSource : Behaviour
@@ -212,7 +186,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
     }
 
     /// <summary>The displays: the stand-in has one.</summary>
@@ -227,28 +200,18 @@ namespace UnityEngine
         public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Screen
     {
         public static int width = 1920, height = 1080;
-        public static float dpi = 96f;
-        public static bool fullScreen = true;
-        public static int sleepTimeout;
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public static class QualitySettings
     {
         static int s_level = 2;
         public static int antiAliasing;
-        public static int vSyncCount;
         public static string[] names { get { return new[] { "Low", "Medium", "High", "Ultra" }; } }
-        public static int GetQualityLevel() { return s_level; }
-        public static void SetQualityLevel(int index) { s_level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = index; }
     }
 
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -294,6 +257,5 @@ namespace UnityEngine
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) { return System.Text.Json.JsonSerializer.Deserialize<T>(json, new System.Text.Json.JsonSerializerOptions { IncludeFields = true }); }
-        public static string ToJson(object obj) { return System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions { IncludeFields = true }); }
     }
 }

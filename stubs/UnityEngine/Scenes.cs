@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
     }
 
     public static class SceneManager

@@ -13,10 +13,6 @@ namespace TMPro
         [SerializeField] protected string m_text = "";
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
         public float fontSize = 36;
-        public float fontSizeMin = 18, fontSizeMax = 72;
-        public bool enableAutoSizing;
-        public bool enableWordWrapping = true;
-        public bool richText = true;
         public FontStyles fontStyle;
         public TextAlignmentOptions alignment;
         public TMP_FontAsset font;
@@ -24,5 +20,4 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

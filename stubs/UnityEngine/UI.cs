@@ -14,15 +14,10 @@ namespace UnityEngine.UI
         public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
-        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
 
@@ -36,28 +31,16 @@ namespace UnityEngine.UI
         public TextAnchor alignment;
         public bool resizeTextForBestFit;
         public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
-        public bool supportRichText = true;
-        public float lineSpacing = 1f;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
-        public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
-        public float preferredHeight { get { return fontSize * 1.2f * (1 + text.Count(c => c == '\n')); } }
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
         public Sprite overrideSprite { get { return m_override ?? sprite; } set { m_override = value; } }
         Sprite m_override;
         public Type type;
-        public FillMethod fillMethod;
         public float fillAmount = 1f;
-        public bool fillClockwise = true;
-        public int fillOrigin;
-        public bool preserveAspect;
-        public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic
@@ -121,7 +104,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
         public ToggleGroup group
@@ -151,10 +133,6 @@ namespace UnityEngine.UI
             foreach (Toggle t in m_toggles.ToArray())
                 if (t != toggle && t.isOn) { if (notify) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; } else t.SetIsOnWithoutNotify(false); }
         }
-        public bool AnyTogglesOn() { return m_toggles.Any(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return m_toggles.Where(t => t.isOn); }
-        public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (Toggle t in m_toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
-        public void RegisterToggle(Toggle t) { if (!m_toggles.Contains(t)) m_toggles.Add(t); }
     }
 
     public class Slider : Selectable
@@ -170,7 +148,6 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
         public virtual float value { get { return m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
         public void SetValueWithoutNotify(float v) { Set(v, false); }
         protected virtual void Set(float v, bool notify)
         {
@@ -188,27 +165,10 @@ namespace UnityEngine.UI
         public ScrollEvent onValueChanged = new ScrollEvent();
         [SerializeField] float m_Value;
         public float size = 0.2f;
-        public int numberOfSteps;
         public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); } }
         public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp01(v); }
     }
 
-    public class ScrollRect : UIBehaviour, IScrollHandler
-    {
-        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true;
-        public Scrollbar horizontalScrollbar, verticalScrollbar;
-        public float scrollSensitivity = 1f;
-        public Vector2 velocity;
-        Vector2 m_position = new Vector2(0, 1);
-        public Vector2 normalizedPosition { get { return m_position; } set { m_position = value; onValueChanged.Invoke(value); } }
-        public float horizontalNormalizedPosition { get { return m_position.x; } set { normalizedPosition = new Vector2(value, m_position.y); } }
-        public float verticalNormalizedPosition { get { return m_position.y; } set { normalizedPosition = new Vector2(m_position.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
-        public virtual void OnScroll(PointerEventData data) { verticalNormalizedPosition = Mathf.Clamp01(m_position.y + data.scrollDelta.y * 0.1f); }
-    }
 
     public class Dropdown : Selectable, IPointerClickHandler
     {
@@ -224,7 +184,6 @@ namespace UnityEngine.UI
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public DropdownEvent onValueChanged = new DropdownEvent();
         public Text captionText, itemText;
-        public Image captionImage;
         public RectTransform template;
         public List<OptionData> options = new List<OptionData>();
         [SerializeField] int m_Value;
@@ -254,8 +213,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum InputType { Standard, AutoCorrect, Password }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
@@ -263,10 +220,7 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public ContentType contentType;
-        public InputType inputType;
-        public LineType lineType;
         public int characterLimit;
-        public bool readOnly;
         public bool isFocused { get; private set; }
         [SerializeField] string m_Text = "";
         public string text
@@ -282,37 +236,22 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; if (textComponent != null) textComponent.text = m_Text; }
         public void ActivateInputField() { isFocused = true; }
         public void DeactivateInputField() { if (isFocused) { isFocused = false; onEndEdit.Invoke(m_Text); } }
     }
 
-    public class CanvasScaler : UIBehaviour
-    {
-        public Vector2 referenceResolution = new Vector2(800, 600);
-        public float scaleFactor = 1f;
-    }
 
     public class GraphicRaycaster : UIBehaviour { }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
-        public bool childControlWidth, childControlHeight, childForceExpandWidth = true, childForceExpandHeight = true;
     }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize = new Vector2(100, 100); public Vector2 spacing; }
-    public class LayoutElement : UIBehaviour { public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1; public bool ignoreLayout; }
-    public class ContentSizeFitter : UIBehaviour { }
-    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { } public static void MarkLayoutForRebuild(RectTransform rect) { } }
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class RectMask2D : UIBehaviour { }
     public class Shadow : UIBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); public bool useGraphicAlpha = true; }
     public class Outline : Shadow { }
 }
@@ -321,8 +260,6 @@ namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Font : Object { }
 
@@ -341,17 +278,12 @@ namespace UnityEngine
         public bool ignoreParentGroups;
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder;
         public int targetDisplay;
         public bool overrideSorting;
-        public RenderMode renderMode;
-        public Camera worldCamera;
         public float scaleFactor = 1f;
-        public float planeDistance = 100f;
-        public static void ForceUpdateCanvases() { }
     }
 }
