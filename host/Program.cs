@@ -15,6 +15,7 @@ public static class Program
         }
         Scenes.Register(variant == "C6");
         SceneManager.LoadScene(args.Length > 1 ? int.Parse(args[1]) : 1);
+        UnityEngine.Player.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
