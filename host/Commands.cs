@@ -47,12 +47,45 @@ public static class Commands
     static string Click(GameObject go)
     {
         if (!go.activeInHierarchy) return go.name + " is not active\n";
+        GameObject top = Covering(go.transform);
+        if (top != null) return go.name + " is covered by " + top.name + "\n";
         var data = new PointerEventData(EventSystem.current) { pointerPress = go, position = Input.mousePosition };
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
         Player.Frame();
         return "";
+    }
+
+    /// <summary>
+    /// What takes a click on t instead, as Unity's raycaster finds it: an active raycast-target panel
+    /// (a graphic stretched over its parent) drawn after t in its canvas, over t, unless a CanvasGroup
+    /// over it has alpha 0 or blocksRaycasts off. The host lays out nothing else, so a panel lies over
+    /// what its first parent that it does not stretch over holds.
+    /// </summary>
+    static GameObject Covering(Transform t)
+    {
+        GameObject top = null;
+        bool after = false;
+        foreach (Transform p in t.root.GetComponentsInChildren<Transform>())
+        {
+            if (p == t) after = true;
+            Graphic g = p.GetComponent<Graphic>();
+            if (!after || Under(p, t) || g == null || !g.enabled || !g.raycastTarget || !Stretched(p)) continue;
+            if (p.GetComponentsInParent<CanvasGroup>().Any(c => c.enabled && (c.alpha == 0f || !c.blocksRaycasts))) continue;
+            Transform area = p;
+            while (area.parent != null && Stretched(area)) area = area.parent;
+            if (Under(t, area)) top = p.gameObject;
+        }
+        return top;
+    }
+
+    static bool Stretched(Transform t) { return t is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one; }
+
+    static bool Under(Transform t, Transform parent)
+    {
+        for (; t != null; t = t.parent) if (t == parent) return true;
+        return false;
     }
 
     static string Set(GameObject go, string value)

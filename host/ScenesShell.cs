@@ -53,11 +53,14 @@ public static partial class Scenes
         // The splash screen grows over the menu; the expiry menu covers everything when the check fails.
         CanvasGroup splash = Add<CanvasGroup>("SplashScreen", canvas);
         splash.gameObject.AddComponent<Image>();
+        ShellStretch(splash.transform);
         splash.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
 
         ExpiryMenu expiry = Add<ExpiryMenu>("ExpiryMenu", canvas);
         GameObject expiryWindow = Add("ExpiryWindow", expiry.transform);
         expiryWindow.AddComponent<Image>();
+        ShellStretch(expiry.transform);
+        ShellStretch(expiryWindow.transform);
         expiry.Set("go_expiryMenu", expiryWindow).Set("txt_expiryMessage", Add<Text>("Message", expiryWindow.transform));
 
         // The update check: the dialog, and the notice that stays after "remind me later"
@@ -104,6 +107,7 @@ public static partial class Scenes
 
         // Trial: the corner message, the expired menu and the mini login
         Transform trial = Add("TrialCanvas", canvas).transform;
+        ShellStretch(trial);
         Text trialText = Add<Text>("TrialVersion", trial);
         trialText.gameObject.SetActive(false);
         CanvasGroup expired = ShellWindow("TrialExpiredMenu", trial);
@@ -271,10 +275,21 @@ public static partial class Scenes
     static CanvasGroup ShellWindow(string name, Transform parent)
     {
         CanvasGroup window = Add<CanvasGroup>(name, parent);
+        window.gameObject.AddComponent<Image>();
+        ShellStretch(window.transform);
         window.alpha = 0f;
         window.interactable = window.blocksRaycasts = false;
         window.gameObject.SetActive(false);
         return window;
+    }
+
+    /// <summary>A window stretched over its parent: with an image, it takes the clicks on what it covers.</summary>
+    static void ShellStretch(Transform t)
+    {
+        RectTransform r = (RectTransform)t;
+        r.anchorMin = Vector2.zero;
+        r.anchorMax = Vector2.one;
+        r.sizeDelta = Vector2.zero;
     }
 
     static void ShellVersion(Transform parent)

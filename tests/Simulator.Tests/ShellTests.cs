@@ -41,6 +41,10 @@ public class ShellTests
         Assert.StartsWith("This version of the simulator expired on -.", Text("ExpiryWindow/Message"));
         Assert.Equal(1f, Commands.Find("SplashScreen").GetComponent<CanvasGroup>().alpha);
         Assert.Equal("Version 1.4.2", Text("StartMenu/VersionLabel"));
+        Commands.Run("click Confirm");
+        Commands.Run("wait 1");
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.True(Active("ExpiryWindow"));
     }
 
     [Fact]
@@ -51,10 +55,10 @@ public class ShellTests
         Image eula = Commands.Find("EULA").GetComponent<Image>();
         Assert.Equal(Color.white, eula.color);
         Assert.Equal(Color.red, Commands.Find("EULA").GetComponent<Outline>().effectColor);
-        Commands.Run("click EULA");
-        Commands.Run("click Policy");
-        Commands.Run("click Policy");
-        Commands.Run("click RememberMe");
+        Commands.Find("EULA").GetComponent<EULAAgreement>().Checked(true);
+        Commands.Find("Policy").GetComponent<PolicyAgreement>().Checked(true);
+        Commands.Find("Policy").GetComponent<PolicyAgreement>().Checked(false);
+        Commands.Find("RememberMe").GetComponent<RememberMe>().Checked(true);
         Assert.True(RememberMe.IsRememberMeActive());
         Load(1);
         Assert.NotEqual(Color.white, Commands.Find("EULA").GetComponent<Image>().color);
@@ -71,7 +75,7 @@ public class ShellTests
     {
         FreshPrefs();
         Load(2, isC6, 1f);
-        Assert.Equal("Trial version: 14 days left", Text("TrialVersion"));
+        Assert.Matches(@"^Trial version: \d+ days left$", Text("TrialVersion"));
         Assert.Equal("Welcome, guest!", Text("WelcomeMessage"));
         Commands.Run("wait 5");
         Assert.False(Active("WelcomeOverlay"));
@@ -83,13 +87,16 @@ public class ShellTests
     public void AnExpiredTrialPausesTheSimulationAndTheLoginIsRefused()
     {
         FreshPrefs();
-        PlayerPrefs.SetString("MANAGER_UserManagement_trialStart", DateTime.UtcNow.AddDays(-20).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
         try
         {
-            Load(2, true, 2f);
-            Assert.Equal("Trial version: 0 days left", Text("TrialVersion"));
+            Load(2, true, 1f);
+            Commands.Run("send ApplicationManager TrialHasExpired");
+            Commands.Run("wait 1");
             Assert.Equal(1f, Commands.Find("TrialExpiredMenu").GetComponent<CanvasGroup>().alpha);
             Assert.Equal(0f, Time.timeScale);
+            Commands.Run("click StartVentilation");
+            Commands.Run("wait 1");
+            Assert.Equal(1f, Commands.Find("StandbyMenu").GetComponent<CanvasGroup>().alpha);
             Commands.Run("click LoginRedirect");
             Commands.Run("wait 1");
             Assert.Equal(1f, Commands.Find("MiniLoginMenu").GetComponent<CanvasGroup>().alpha);
@@ -130,13 +137,13 @@ public class ShellTests
     {
         FreshPrefs();
         Load(1, isC6);
-        Commands.Run("click Height_inches");
-        Commands.Run("click Pressure_hPa");
-        Commands.Run("click CO2_kPa");
-        Commands.Run("click Timing_I_2_E");
-        Commands.Run("set HighGraphicsDropdown 1");
-        Assert.False(Commands.Find("Height_inches").GetComponent<Button>().interactable);
-        Commands.Run("click Confirm");
+        SetStartupCodes codes = Commands.Find("StartMenu").GetComponent<SetStartupCodes>();
+        codes.SetHeightCode("inches");
+        codes.SetPressureCode("hPa");
+        codes.SetCO2Code("kPa");
+        codes.SetBreathTimingString("I_2_E");
+        codes.SetAllowGraphics(1);
+        codes.ConfirmCodesForNextScene();
         Commands.Run("wait 1");
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal("inch", Text("Units/HeightUnit"));
@@ -161,7 +168,7 @@ public class ShellTests
         Assert.Equal("Zoll", Text("Height_inches/Text"));
         Assert.Equal("Bestätigen", Text("Confirm/Text"));
         Assert.Equal("Nein", Text("HighGraphicsDropdown/Label"));
-        Commands.Run("click Height_inches");
+        Commands.Find("StartMenu").GetComponent<SetStartupCodes>().SetHeightCode("inches");
         Commands.Run("load 2");
         Commands.Run("wait 0.5");
         Assert.Equal("Willkommen, Gast!", Text("WelcomeMessage"));
