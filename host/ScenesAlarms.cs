@@ -16,7 +16,6 @@ public static partial class Scenes
     {
         GameObject templates = Add("AlarmTemplates", canvas);
         templates.SetActive(false);
-        AddAlarmTexts(Object.FindObjectOfType<LangScript>());
         AlarmPopUp popUp = BuildAlarmLog(canvas, templates.transform);
         BuildEventLog(canvas, templates.transform);
         AudioSource audio = BuildAlarmSound(canvas);
@@ -28,57 +27,6 @@ public static partial class Scenes
         BuildBugReport(canvas);
         BuildBitmapConverter(canvas);
     }
-
-    // ---------- alarm texts ----------
-
-    /// <summary>The English texts of the alarm labels and helps and of the event groups, added to the
-    /// language tables of the scene's language script where they lack them.</summary>
-    static void AddAlarmTexts(LangScript lang)
-    {
-        if (lang == null || lang.LangMapping == null || lang.languageTexts == null) return;
-        var texts = new List<KeyValuePair<string, string>>
-        {
-            Pair("LM_LanguageID_Label_EventGroupLowPrioAlarm", "Low priority alarm"),
-            Pair("LM_LanguageID_Label_EventGroupMediumPrioAlarm", "Medium priority alarm"),
-            Pair("LM_LanguageID_Label_EventGroupHighPrioAlarm", "High priority alarm"),
-        };
-        string[] labels = { "", "High minute volume", "Low minute volume", "High frequency", "Low frequency", "High VT", "Low VT",
-            "High PetCO2", "Low PetCO2", "High pressure", "Low pressure", "High SpO2", "Low SpO2", "High pulse", "Low pulse",
-            "Apnea", "Apnea ventilation", "Apnea ventilation ended", "Low SpO2", "ASV: Cannot meet target", "IRV", "Pressure limitation" };
-        for (int i = 1; i < DeviceAlarmData.Items.Length; i++)
-        {
-            DeviceAlarmData d = DeviceAlarmData.Items[i];
-            texts.Add(Pair(d.ids_Label, labels[i]));
-            texts.Add(Pair(d.ids_Help, labels[i] + ": check the patient and the alarm limits."));
-        }
-        string mapping = lang.LangMapping.text;
-        int end = mapping.LastIndexOf("};");
-        if (end < 0) return;
-        int next = 0;
-        foreach (TextAsset t in lang.languageTexts)
-            next = Mathf.Max(next, t.text.Split(new[] { "\r", "\n" }, System.StringSplitOptions.RemoveEmptyEntries).Length);
-        var added = new System.Text.StringBuilder();
-        var lines = new List<string>();
-        var seen = new HashSet<string>();
-        foreach (var kv in texts)
-        {
-            if (System.Text.RegularExpressions.Regex.IsMatch(mapping, @"\b" + kv.Key + @"\s*=") || !seen.Add(kv.Key)) continue;
-            added.Append("  " + kv.Key + " = " + (next + lines.Count) + ",\n");
-            lines.Add(kv.Value);
-        }
-        if (lines.Count == 0) return;
-        lang.LangMapping = new TextAsset(mapping.Substring(0, end) + added + mapping.Substring(end)) { name = lang.LangMapping.name };
-        for (int i = 0; i < lang.languageTexts.Count; i++)
-        {
-            TextAsset t = lang.languageTexts[i];
-            var own = new List<string>(t.text.Split(new[] { "\r", "\n" }, System.StringSplitOptions.RemoveEmptyEntries));
-            while (own.Count < next) own.Add("-");
-            own.AddRange(lines);
-            lang.languageTexts[i] = new TextAsset(string.Join("\n", own)) { name = t.name };
-        }
-    }
-
-    static KeyValuePair<string, string> Pair(string id, string text) { return new KeyValuePair<string, string>(id, text); }
 
     // ---------- alarm bar, alarm log, pop-up ----------
 

@@ -42,26 +42,6 @@ public static partial class Scenes
     /// <summary>The objects of the layout in scene 2, under the canvas.</summary>
     static void BuildLayout(Transform canvas)
     {
-        // Curve names are translated by the language script; a minimal table when no other part loads one.
-        if (Object.FindObjectOfType<LangScript>() == null)
-        {
-            GameObject langObject = Add("LangScript");
-            langObject.SetActive(false);
-            LangScript lang = langObject.AddComponent<LangScript>();
-            string[] ids = { "LM_LanguageID_Label_CurveCaptionPressure", "LM_LanguageID_Label_CurveCaptionFlow", "LM_LanguageID_Label_CurveCaptionVolume",
-                "LM_LanguageID_Label_CurveCaptionPCO2", "LM_LanguageID_Label_CurveCaptionFCO2", "LM_LanguageID_Label_Paux", "LM_LanguageID_Label_Ptranspulm" };
-            string[] texts = { "Paw", "Flow", "Volume", "PCO2", "FCO2", "Paux", "Ptranspulm" };
-            var mapping = new System.Text.StringBuilder("enum TLanguageID {\r\n");
-            for (int i = 0; i < ids.Length; i++) mapping.Append("  " + ids[i] + " = " + i + ",\n");
-            mapping.Append("};\n");
-            lang.LangMapping = new TextAsset(mapping.ToString());
-            lang.languageTexts = new List<TextAsset> { new TextAsset(string.Join("\n", texts)) { name = PlayerPrefs.GetString("langCode", lang.langFileName) } };
-            lang.enableOnReady = new GameObject[0];
-            ApplicationManager app = Object.FindObjectOfType<ApplicationManager>();
-            if (app != null && app.SceneLangScript == null) app.SceneLangScript = lang;
-            langObject.SetActive(true);
-        }
-
         // The main area that the fields fill
         RectTransform mainArea = Add("MainArea", canvas).AddComponent<RectTransform>();
         mainArea.anchorMin = mainArea.anchorMax = Vector2.zero;

@@ -41,37 +41,6 @@ public static partial class Scenes
         ("Apnea_time", "LM_LanguageID_Label_PtUnitSeconds", 32766u),
     };
 
-    /// <summary>The texts of the language table that these screens show.</summary>
-    static readonly string[,] ModeTexts =
-    {
-        { "LM_LanguageID_Label_ModeAPVCMV", "APVcmv" }, { "LM_LanguageID_Label_ModeAPVSIMV", "APVsimv" },
-        { "LM_LanguageID_Label_ModeSCMV", "(S)CMV" }, { "LM_LanguageID_Label_ModeSIMV", "SIMV" },
-        { "LM_LanguageID_Label_ModePCV", "PCV+" }, { "LM_LanguageID_Label_ModeFSIMPV", "PSIMV+" },
-        { "LM_LanguageID_Label_ModePSVSpont", "SPONT" }, { "LM_LanguageID_Label_ModeDuoPAP", "DuoPAP" },
-        { "LM_LanguageID_Label_ModeAPRV", "APRV" }, { "LM_LanguageID_Label_ModeASV", "ASV" },
-        { "LM_LanguageID_Label_ModeNIV", "NIV" }, { "LM_LanguageID_Label_ModeNIVST", "NIV-ST" },
-        { "LM_LanguageID_Label_PtCapOxygen", "Oxygen" }, { "LM_LanguageID_Label_PtCapPEEPCPAP", "PEEP/CPAP" },
-        { "LM_LanguageID_Label_PtCapPcontrol", "Pcontrol" }, { "LM_LanguageID_Label_PtCapPinsp", "Pinsp" },
-        { "LM_LanguageID_Label_PtCapPsupport", "Psupport" }, { "LM_LanguageID_Label_PtCapRate", "Rate" },
-        { "LM_LanguageID_Label_PtCapVT", "VT" }, { "LM_LanguageID_Label_PtCapTinsp", "TI" },
-        { "LM_LanguageID_Label_PtCapIE", "I:E" }, { "LM_LanguageID_Label_PtCapPrentageMinVol", "%MinVol" },
-        { "LM_LanguageID_Label_PtCapPASVLimit", "Pasvlimit" }, { "LM_LanguageID_Label_PtCapPhigh", "P high" },
-        { "LM_LanguageID_Label_PtCapPlow", "P low" }, { "LM_LanguageID_Label_PtCapThigh", "T high" },
-        { "LM_LanguageID_Label_PtCapTlow", "T low" }, { "LM_LanguageID_Label_Ptrigger", "P-trigger" },
-        { "LM_LanguageID_Label_PtCapETS", "ETS" }, { "LM_LanguageID_Label_PetCO2", "PetCO2" },
-        { "LM_LanguageID_Label_PtCapApneaTime", "Apnea time" }, { "LM_LanguageID_Label_PtCapBodyHeight", "Height" },
-        { "LM_LanguageID_Label_Pstart", "Pstart" }, { "LM_LanguageID_Label_Ptop", "Ptop" },
-        { "LM_LanguageID_Label_EndPEEP", "End PEEP" },
-        { "LM_LanguageID_Label_PtUnitPressurecmH20", "cmH2O" }, { "LM_LanguageID_Label_PtUnitPressurehPa", "hPa" },
-        { "LM_LanguageID_Label_PtUnitPressurembar", "mbar" }, { "LM_LanguageID_Label_PtUnitmmHg", "mmHg" },
-        { "LM_LanguageID_Label_PtUnitTorr", "Torr" }, { "LM_LanguageID_Label_PtUnitkPa", "kPa" },
-        { "LM_LanguageID_Label_PtUnitscm", "cm" }, { "LM_LanguageID_Label_PtUnitinch", "inch" },
-        { "LM_LanguageID_Label_UnitcmH2OPers", "cmH2O/s" }, { "LM_LanguageID_Label_UnithPaPers", "hPa/s" },
-        { "LM_LanguageID_Label_UnitmbarPers", "mbar/s" }, { "LM_LanguageID_Label_PtUnitPercent", "%" },
-        { "LM_LanguageID_Label_PtUnitRate", "b/min" }, { "LM_LanguageID_Label_PtUnitml", "ml" },
-        { "LM_LanguageID_Label_PtUnitSeconds", "s" }, { "LM_LanguageID_Label_PtUnitFlow", "l/min" },
-    };
-
     static string CaptionId(string unityId)
     {
         switch (unityId)
@@ -109,29 +78,6 @@ public static partial class Scenes
             if ((mask & (1u << i)) != 0)
                 modes.Add(new ActiveMode { mode = UnityID.MODE_NAMES[i], active = true });
         return modes.ToArray();
-    }
-
-    /// <summary>The language table holds the mode names, captions and units of these screens.</summary>
-    static void AddModeTexts()
-    {
-        LangScript lang = Object.FindObjectOfType<LangScript>();
-        if (lang == null || lang.LangMapping == null || lang.languageTexts == null || lang.languageTexts.Count == 0)
-            return;
-        string mapping = lang.LangMapping.text;
-        int end = mapping.LastIndexOf("};");
-        var ids = new System.Text.StringBuilder(mapping.Substring(0, end));
-        var texts = new System.Text.StringBuilder(lang.languageTexts[0].text);
-        int next = 0;
-        foreach (string line in mapping.Split('\n'))
-            if (line.Contains("=")) next++;
-        for (int i = 0; i < ModeTexts.GetLength(0); i++)
-        {
-            ids.Append("  " + ModeTexts[i, 0] + " = " + (next + i) + ",\n");
-            texts.Append("\n" + ModeTexts[i, 1]);
-        }
-        ids.Append("};\n");
-        lang.LangMapping = new TextAsset(ids.ToString());
-        lang.languageTexts = new List<TextAsset> { new TextAsset(texts.ToString()) { name = lang.languageTexts[0].name } };
     }
 
     /// <summary>
@@ -198,7 +144,6 @@ public static partial class Scenes
 
     static void BuildModes(Transform canvas)
     {
-        AddModeTexts();
         ApplicationManager app = Object.FindObjectOfType<ApplicationManager>();
 
         // The main buttons of the screen and the windows they open

@@ -337,18 +337,24 @@ public static partial class Scenes
         AddButton("Pause", prs.transform, () => prs.ChangeToPlaySwapOrRun(1));
         AddButton("Stop", prs.transform, () => prs.ChangeToPlaySwapOrRun(2));
 
-        // one button per scenario, chosen by its key; the current scenario's button is disabled
+        // one button per scenario of the program's patient model (made in VentilatorLogic's Awake, so
+        // once the scene is loaded), chosen by its key; the current scenario's button is disabled
         Transform keys = Add("ScenarioButtons", panel).transform;
-        List<string> names = new VentBackend.PatientModel().printScenarioNames();
-        for (int i = 0; i < names.Count; i++)
+        void AddButtons(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
-            string key = names[i];
-            Button b = AddButton("ScenarioButton" + i, keys, () => gui.SetScenarioIndexByKey(key));
-            b.GetComponentInChildren<Text>().text = key;
-            CheckButtonForScenarioNum check = b.gameObject.AddComponent<CheckButtonForScenarioNum>();
-            check.Key = key;
-            check.MyScenarioIndex = i;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= AddButtons;
+            List<string> names = player.GetScenarioKeys();
+            for (int i = 0; i < names.Count; i++)
+            {
+                string key = names[i];
+                Button b = AddButton("ScenarioButton" + i, keys, () => gui.SetScenarioIndexByKey(key));
+                b.GetComponentInChildren<Text>().text = key;
+                CheckButtonForScenarioNum check = b.gameObject.AddComponent<CheckButtonForScenarioNum>();
+                check.Key = key;
+                check.MyScenarioIndex = i;
+            }
         }
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += AddButtons;
         Add<DefaultScenarioOnClick>("DefaultScenario", panel).SceneScenarioImplementor = player;
 
         ChapterChangeMessage chapterMessage = Add<ChapterChangeMessage>("ChapterMessage", panel);

@@ -199,14 +199,12 @@ public class DummyScenarioImplementor : MonoBehaviour, IScenario
     private void RefreshChapters()
     {
         Chapters.Clear();
-        PatientModel model = Model as PatientModel;
-        List<string> names = model != null ? model.printChapterNames() : null;
         int count = Model.getChapterCount();
         for (int i = 0; i < count; i++)
         {
             Chapter chapter = new Chapter();
             chapter.iChapter = i;
-            chapter.sChapter = (names != null && i < names.Count) ? names[i] : "Chapter " + i;
+            chapter.sChapter = "Chapter " + i;
             Chapters.Add(chapter);
         }
     }

@@ -51,7 +51,6 @@ public static class EventSystemExtension
     public static void TriggerModeChange() { ModeChange.Invoke(); }
     public static void TriggerVirtualModeChange() { VirtualModeChange.Invoke(); }
     public static void TriggerParamRefresh() { ParamRefresh.Invoke(); }
-    public static void TriggerRefreshLayoutElements() { RefreshLayoutElements.Invoke(); }
     public static void TriggerStandby() { Standby.Invoke(); }
     public static void TriggerStartRunMode() { StartRunMode.Invoke(); }
     public static void TriggerStartPVTool() { StartPVTool.Invoke(); }

@@ -3,41 +3,14 @@
  * deDE, ...), the form the player setting "langCode" keeps. Choosing one stores it and translates
  * the labels of the screen again.
  */
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class GUITranslationDropDown : MonoBehaviour
 {
     private const string STR_LANG_KEY = "langCode";
-    private const string STR_DEFAULT_LANG = "enGB";
 
     [SerializeField] private Dropdown dd_languages;
-    [SerializeField] private List<string> list_langCodes = new List<string> { "enGB", "deDE" };
-
-    private void Start()
-    {
-        if (dd_languages == null)
-        {
-            return;
-        }
-
-        if (dd_languages.options.Count == 0)
-        {
-            dd_languages.AddOptions(list_langCodes);
-        }
-
-        // Show the language that is kept, without raising a change.
-        string langCode = PlayerPrefs.GetString(STR_LANG_KEY, STR_DEFAULT_LANG);
-        for (int i = 0; i < dd_languages.options.Count; i++)
-        {
-            if (dd_languages.options[i].text == langCode)
-            {
-                dd_languages.SetValueWithoutNotify(i);
-                break;
-            }
-        }
-    }
 
     public void ChangeLanguage()
     {

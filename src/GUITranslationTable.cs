@@ -78,7 +78,7 @@ public class GUITranslationTable : MonoBehaviour
 
     /*
      * Writes the current language's texts into every TranslateRefHolder (active or not) whose id
-     * is in this table.
+     * is in this table: LangScript's FillText writes them, once they are in its dictionary.
      */
     public void TranslateAllLabels()
     {
@@ -87,26 +87,12 @@ public class GUITranslationTable : MonoBehaviour
             LoadTable();
         }
 
-        foreach (TranslateRefHolder trh in Resources.FindObjectsOfTypeAll<TranslateRefHolder>())
+        LangScript lang = FindObjectOfType<LangScript>();
+        foreach (string id in dict_languages[STR_DEFAULT_LANG].Keys)
         {
-            if (trh == null || string.IsNullOrEmpty(trh.id) || !dict_languages[STR_DEFAULT_LANG].ContainsKey(trh.id))
-            {
-                continue;
-            }
-
-            string text = GetTextByID(trh.id);
-            if (trh.T)
-            {
-                trh.T.text = text;
-                int size = trh.T.fontSize;
-                trh.T.resizeTextForBestFit = trh.b_enableBestFit;
-                trh.T.resizeTextMaxSize = size;
-            }
-            else if (trh.TP)
-            {
-                trh.TP.text = text;
-            }
+            lang.finalLangDict[id] = GetTextByID(id);
         }
+        lang.FillText();
     }
 
     private bool TryGetText(string langCode, string id, out string text)

@@ -11,9 +11,6 @@ public class GetBackUpMode : MonoBehaviour
 
 	public bool ModeHasBackUpMode()
 	{
-		if (VentilatorLogic.Instance == null || VentilatorLogic.Instance.parameterLogic == null)
-			return false;
-
 		ParameterLogic pl = VentilatorLogic.Instance.parameterLogic;
 		VentModeID mode = bIsVirtual ? pl.GetVirtualModeID() : pl.GetCurrentModeID();
 		return mode.BackupMode() != VentModeID.VOID;

@@ -4,8 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The hot-control editor. A click on a parameter button (ParamControl.OnPointerClick leaves it in
 /// GlobalVariables.clickedParamControl) makes that control hot: its parameter goes into editing and
-/// the value is turned with the mouse wheel (the device's knob), the +/- buttons (Increase / Decrease)
-/// or the slider. A second click on the hot control or the confirm button (Confirm) keeps the new
+/// the value is turned with the +/- buttons (Increase / Decrease) or the slider. A second click on the hot control or the confirm button (Confirm) keeps the new
 /// value; Cancel, a click on another control, or the control going off screen drops it.
 /// Sits on the editor panel, parent of the confirm button (ConfirmHotBControl).
 /// </summary>
@@ -59,12 +58,6 @@ public class HotButtonControl : MonoBehaviour
 
 		if (m_hotControl == null)
 			return;
-
-		float f_wheel = Input.GetAxis("Mouse ScrollWheel");
-		if (f_wheel > 0f)
-			Increase();
-		else if (f_wheel < 0f)
-			Decrease();
 
 		if (b_sliderFinalizing)
 			FinalizeSlider();

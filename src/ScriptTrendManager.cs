@@ -82,10 +82,6 @@ public class TrendManager : MonoBehaviour
 
 
 				m_trends.Add(m);
-				if (m == null)
-				{
-					continue;
-				}
 
 				// Create the list for storing the trend data in form of trendkeyvalue
 				string _temp = m.getParameters()[0].UnityID;
@@ -96,10 +92,6 @@ public class TrendManager : MonoBehaviour
 
 				TrendKeyValuePair trendKeyValuePair = new TrendKeyValuePair(_temp, new List<List<float>>());
 				list_trendValueDataPoints.Add(trendKeyValuePair);
-			}
-			else
-			{
-				m_trends.Add(null);
 			}
 		}
 	}
@@ -218,13 +210,7 @@ public class TrendManager : MonoBehaviour
 			return;
 		}
 
-		// All trends are updated together; the first one that exists tells when
-		IMonitorTrend first = m_trends.Find(t => t != null);
-		if (first == null){
-			return;
-		}
-
-		MonitorTrendUpdate u = first.GetUpdate();
+		MonitorTrendUpdate u = m_trends[0].GetUpdate();
 		if (!u.Equals(MonitorTrendUpdate.nop))
 		{
 			if (u.Equals(MonitorTrendUpdate.redrawAxis))
@@ -323,7 +309,7 @@ public class TrendManager : MonoBehaviour
 			}
 		}
 
-		first.SetUpdate(MonitorTrendUpdate.nop);
+		m_trends[0].SetUpdate(MonitorTrendUpdate.nop);
 	}
 
 	public List<List<float>> GetTrendData(string key)

@@ -11,33 +11,6 @@ public class TurnOnDisabledAbsentForModes : MonoBehaviour
 	[SerializeField]
 	private List<ButtonRefHolder> list_buttonsToShowDisabled = new List<ButtonRefHolder>();
 
-	private bool b_recheck = false;
-
-	void OnEnable()
-	{
-		EventSystemExtension.ModeChange.AddListener(OnModeChange);
-	}
-
-	void OnDisable()
-	{
-		EventSystemExtension.ModeChange.RemoveListener(OnModeChange);
-	}
-
-	// ButtonRefList hides the absent buttons in its own ModeChange listener: turn them on after it.
-	private void OnModeChange()
-	{
-		b_recheck = true;
-	}
-
-	void LateUpdate()
-	{
-		if (b_recheck)
-		{
-			b_recheck = false;
-			CallAfterButtonList();
-		}
-	}
-
 	/// <summary>Called by ButtonRefList once it has hidden the buttons that the mode does not have.</summary>
 	public void CallAfterButtonList()
 	{

@@ -8,19 +8,7 @@ public static class UIEvents
 
 	public static void TriggerClosedByCancel(Button b)
 	{
-		if (ClosedByCancel == null)
-			return;
-
-		foreach (Action<Button> a in ClosedByCancel.GetInvocationList())
-		{
-			// listeners of a scene that was unloaded are dropped
-			UnityEngine.Object target = a.Target as UnityEngine.Object;
-			if (a.Target is UnityEngine.Object && target == null)
-			{
-				ClosedByCancel -= a;
-				continue;
-			}
-			a(b);
-		}
+		if (ClosedByCancel != null)
+			ClosedByCancel(b);
 	}
 }

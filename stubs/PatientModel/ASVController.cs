@@ -126,47 +126,30 @@ namespace VentBackend
             }
         }
 
-        /// <summary>1 when automatic PEEP may be used: not with brain injury or COPD.</summary>
+        // Members of IIASVController that the program never calls: the plainest body.
         public short isPeepAutoAllowed(short ards, short copd, short braininj)
         {
-            return (short)(braininj != 0 || copd != 0 ? 0 : 1);
+            return 0;
         }
 
-        /// <summary>etCO2 band (mmHg) per peak pressure: more CO2 is tolerated at higher pressures.</summary>
         public IEnumerable<IASV_Threshold_CO2> GetEnum_Thresholds_CO2(float co2Shift)
         {
-            for (float ppeak = 15f; ppeak <= 45f; ppeak += 10f)
-            {
-                float extra = 0.3f * (ppeak - 15f);
-                yield return new IASV_Threshold_CO2 { PPeak = ppeak, Low = 35f + co2Shift + extra, High = 45f + co2Shift + extra };
-            }
+            yield break;
         }
 
-        /// <summary>SpO2 band (%) per PEEP: slightly lower targets at high PEEP.</summary>
         public IEnumerable<IASV_Threshold_O2> GetEnum_Thresholds_O2(float o2Shift)
         {
-            for (float peep = 5f; peep <= 20f; peep += 5f)
-            {
-                float lower = 0.2f * (peep - 5f);
-                yield return new IASV_Threshold_O2 { Peep = peep, High = 98f + o2Shift - lower, Low = 93f + o2Shift - lower, VeryLow = 88f + o2Shift - lower };
-            }
+            yield break;
         }
 
-        /// <summary>Steps of rising treatment: FiO2 and PEEP raised in turn.</summary>
         public IEnumerable<IASV_Treatment> GetEnum_Previous_inc()
         {
-            var steps = treatmentSteps();
-            foreach (var step in steps)
-                yield return step;
+            yield break;
         }
 
-        /// <summary>The same steps, falling.</summary>
         public IEnumerable<IASV_Treatment> GetEnum_Previous_dec()
         {
-            var steps = treatmentSteps();
-            steps.Reverse();
-            foreach (var step in steps)
-                yield return step;
+            yield break;
         }
 
         //  ==============================================
@@ -251,19 +234,6 @@ namespace VentBackend
             float total = sim.getMonitoringValue(mdl_outNum_full_set.MDL_O_F_TOTAL);
             float spont = sim.getMonitoringValue(mdl_outNum_full_set.MDL_O_F_SPONT);
             return total > 0f && spont >= 0f ? spont / total : 0f;
-        }
-
-        // FiO2 up by 10 % and PEEP up by 2 mbar in turn, from 30 % / 5 mbar to 100 % / 20 mbar
-        private static List<IASV_Treatment> treatmentSteps()
-        {
-            var steps = new List<IASV_Treatment>();
-            float fio2 = 30f, peep = 5f;
-            for (int k = 0; fio2 <= 100f && peep <= 20f; k++)
-            {
-                steps.Add(new IASV_Treatment { Peep = peep, FiO2 = fio2 });
-                if (k % 2 == 0) fio2 += 10f; else peep += 2f;
-            }
-            return steps;
         }
     }
 }

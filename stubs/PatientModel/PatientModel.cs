@@ -316,16 +316,6 @@ namespace VentBackend
             return names;
         }
 
-        /// <summary>Names of the current scenario's chapters (not in IPatientModel, for the scenario player).</summary>
-        public List<string> printChapterNames()
-        {
-            var names = new List<string>();
-            if (m_Scenario >= 0)
-                foreach (var chapter in m_Scenarios[m_Scenario].chapters)
-                    names.Add(chapter.name);
-            return names;
-        }
-
         public void setManualChapterProgression(bool manualProgression)
         {
             m_ManualProgression = manualProgression;

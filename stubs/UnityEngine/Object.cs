@@ -168,11 +168,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
-        {
-            foreach (MonoBehaviour c in GetComponentsInChildren<MonoBehaviour>(true))
-                Player.Call(c, methodName, value);
-        }
 
         public static GameObject Find(string name) { return Player.Find(name); }
         public static GameObject FindGameObjectWithTag(string tag) { return Player.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.tag == tag); }
@@ -199,7 +194,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null) { m_gameObject.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -236,8 +230,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time, -1f); }
         public void CancelInvoke() { Player.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Player.IsInvoking(this, methodName); }
-        public bool IsInvoking() { return Player.IsInvoking(this, null); }
 
     }
 }

@@ -209,9 +209,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int s_level = 2;
         public static int antiAliasing;
-        public static string[] names { get { return new[] { "Low", "Medium", "High", "Ultra" }; } }
     }
 
     public enum DeviceType { Unknown, Handheld, Console, Desktop }

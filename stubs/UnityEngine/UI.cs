@@ -30,15 +30,13 @@ namespace UnityEngine.UI
         public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
+        public int resizeTextMaxSize = 40;
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Sprite overrideSprite { get { return m_override ?? sprite; } set { m_override = value; } }
-        Sprite m_override;
         public Type type;
         public float fillAmount = 1f;
     }
@@ -252,7 +250,7 @@ namespace UnityEngine.UI
     }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class Shadow : UIBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); public bool useGraphicAlpha = true; }
+    public class Shadow : UIBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); }
     public class Outline : Shadow { }
 }
 
@@ -283,7 +281,6 @@ namespace UnityEngine
     {
         public int sortingOrder;
         public int targetDisplay;
-        public bool overrideSorting;
         public float scaleFactor = 1f;
     }
 }
