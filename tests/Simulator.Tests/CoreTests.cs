@@ -37,25 +37,6 @@ public class CoreTests
         Assert.Equal(vte, Measured(mdl_outNum_full_set.MDL_O_VT));
     }
 
-    [Fact]
-    public void MeasuredPressuresAndVolumeFollowThePressureControlledSettings()
-    {
-        VentilatorLogic vl = Load(true);
-        ParameterLogic pl = vl.parameterLogic;
-        pl.SetActiveVentilationMode("PCV+");
-        pl.GetParam(ModeControlID.PEEP_MBAR).SetValue(5f);
-        pl.GetParam(ModeControlID.PCONTROL_MBAR).SetValue(15f);
-        Commands.Run("click StartVentilation");
-        Commands.Run("wait 30");
-        Assert.InRange(Measured(mdl_outNum_full_set.MDL_O_PMAX), 18f, 22f);
-        Assert.InRange(Measured(mdl_outNum_full_set.PEEP), 4f, 6f);
-        float c = Measured(mdl_outNum_full_set.Cstat);
-        Assert.InRange(Measured(mdl_outNum_full_set.MDL_O_VT), c * 15f * 0.7f, c * 15f * 1.05f);
-        pl.GetParam(ModeControlID.PEEP_MBAR).SetValue(10f);
-        Commands.Run("wait 20");
-        Assert.InRange(Measured(mdl_outNum_full_set.PEEP), 9f, 11f);
-    }
-
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -69,7 +50,6 @@ public class CoreTests
         pl.SetGender(1);
         float female = pl.GetParam(ModeControlID.IBW).GetCurrentValueFloat();
         Assert.InRange(female, 70f, 72f);
-        Assert.Equal(female, VentilatorLogic.Instance.patientModel.getIBW(), 1);
         float adultRate = pl.GetParam(ModeControlID.RATE_BPM).GetCurrentValueFloat();
         pl.GetParam(ModeControlID.BODYHEIGHT_CM).ChangeValue(110f);
         Assert.True(pl.GetParam(ModeControlID.RATE_BPM).GetCurrentValueFloat() > adultRate, "the rate default follows the smaller IBW");

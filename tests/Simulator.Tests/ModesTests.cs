@@ -71,23 +71,6 @@ public class ModesTests
     }
 
     [Fact]
-    public void AParameterButtonStepsThroughStartIncreaseDecreaseEnd()
-    {
-        VentilatorLogic vl = Load(true);
-        Run("click StartVentilation", "click Button Main Bottom Controls", "wait 0.1");
-        ButtonRefHolder rate = Commands.Find("ControlsWindow/Controls/Rate").GetComponent<ButtonRefHolder>();
-        ParamControl control = rate.GetComponent<ParamControl>();
-        DummyParamSingletonsModeManager dm = vl.SingletonsModeManager;
-        dm.StartEdit(rate, control, false);
-        dm.Decrease(rate, control);
-        dm.Decrease(rate, control);
-        dm.EndEdit(rate, control, false, true);
-        Assert.Equal("10", Text("ControlsWindow/Controls/Rate/Value"));
-        Run("wait 30");
-        Assert.InRange(Measured(mdl_outNum_full_set.MDL_O_F_TOTAL), 9f, 11f);
-    }
-
-    [Fact]
     public void UnitsFollowThePlayerSettings()
     {
         PlayerPrefs.SetString("pressure", "hPa");

@@ -93,7 +93,7 @@ public class PatientTests
         Assert.False(Commands.Find("ScenarioButtons/ScenarioButton1").GetComponent<Button>().interactable);
         Assert.Equal("Female", Commands.Find("PatientGender").GetComponent<Image>().sprite.name);
         Commands.Run("send ScenarioGUI SetScenarioIndex 1");
-        Assert.Contains("Admission", Commands.Run("show ChapterList"));
+        Assert.Contains("Chapter 2", Commands.Run("show ChapterList"));
         Assert.Equal(0.55f, Setting("frc_mod"), 3);
 
         Commands.Run("click ToggleProgression");

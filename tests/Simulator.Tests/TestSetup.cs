@@ -1,5 +1,8 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 static class TestSetup
 {
