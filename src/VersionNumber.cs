@@ -47,7 +47,7 @@ public class VersionNumber : MonoBehaviour
 		string filePath = "";
 		VersionNumberClass versionFile = new VersionNumberClass(0,0,0,0,0,0);
 
-		filePath = Application.streamingAssetsPath + "/version.json";
+		filePath = "jar:file://" + Application.dataPath + "!/assets/version.json";
 		WWW www = new WWW(filePath);
 		while (!www.isDone) {
 			yield return null;

@@ -9,7 +9,6 @@ using System;
 
 namespace VentBackend
 {
-    /// <summary>External interface for an APV controller.</summary>
 
 
     /// <summary>The pressure controller for an APV mode.</summary>

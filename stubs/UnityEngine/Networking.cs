@@ -124,7 +124,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The old web request: a file path or file:// URL is read from disk, anything else is sent as HTTP.</summary>
+    /// <summary>
+    /// The old web request: a file path or file:// URL is read from disk, a jar:file://dataPath!/assets/
+    /// address from the streaming assets (as the Android player reads them), anything else is sent as HTTP.
+    /// </summary>
     public class WWW : IDisposable
     {
         readonly Networking.UnityWebRequest m_request;
@@ -136,7 +139,9 @@ namespace UnityEngine
         {
             if (!url.Contains("://") || url.StartsWith("file://") || url.StartsWith("jar:"))
             {
-                string path = url.StartsWith("file://") ? url.Substring(7) : url;
+                string assets = "jar:file://" + Application.dataPath + "!/assets/";
+                string path = url.StartsWith(assets) ? Path.Combine(Application.streamingAssetsPath, url.Substring(assets.Length))
+                    : url.StartsWith("file://") ? url.Substring(7) : url;
                 if (File.Exists(path)) m_file = File.ReadAllBytes(path); else m_fileError = "Cannot open " + url;
                 return;
             }

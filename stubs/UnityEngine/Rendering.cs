@@ -33,7 +33,10 @@ namespace UnityEngine
         /// <summary>Decodes a PNG, BMP or JPEG file's bytes (through ImageSharp); rows bottom-up as in Unity.</summary>
         public bool LoadImage(byte[] data)
         {
-            using (var img = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(data))
+            SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32> decoded;
+            try { decoded = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(data); }
+            catch (SixLabors.ImageSharp.ImageFormatException) { return false; }
+            using (var img = decoded)
             {
                 Resize(img.Width, img.Height);
                 for (int y = 0; y < img.Height; y++)
