@@ -382,7 +382,7 @@ public static partial class Scenes
         value.text = "-";
         value.gameObject.AddComponent<PcuffCalculator>().Set("i_minPressure", 20);
         // the monitoring value that PcuffCalculator reads Ppeak from
-        Add<Text>("MDL_O_PMAX", cuff.transform).text = "-";
+        Add<Text>("MDL_O_PMAX", cuff.transform).gameObject.AddComponent<GetParamValueForText>().param = "MDL_O_PMAX";
     }
 
     // ---------- bug report ----------

@@ -102,6 +102,10 @@ public static partial class Scenes
         GameObject lung = Add("Lung", templates.transform);
         GameObject checkSettings = Add("CheckSettings", templates.transform);
         GameObject monitoring = Add("Monitoring", templates.transform);
+        // the measured values of the monitoring panel, each text named after its monitored value
+        foreach (string id in new[] { "MDL_O_PMAX", "MDL_O_P_MEAN", "MDL_O_P_PLAT", "PEEP", "MDL_O_VT", "VTE", "MDL_O_V_EXP_MIN",
+            "MDL_O_F_TOTAL", "MDL_O_F_SPONT", "MDL_O_OXYGEN", "MDL_O_ETCO2" })
+            Add<Text>(id, monitoring.transform).gameObject.AddComponent<GetParamValueForText>().param = id;
         ASVGraph asvGraph = Add<ASVGraph>("ASVGraphPanel", templates.transform);
         Image blueSquare = Add<Image>("MainField_BlueSquare", asvGraph.transform);
         blueSquare.rectTransform.sizeDelta = new Vector2(400, 240);

@@ -146,20 +146,20 @@ public class AlarmsTests
     public void CuffPressureFollowsPpeakWithinMaxAndMinimum()
     {
         Load(true);
-        Commands.Run("click StartVentilation");
-        Text ppeak = Commands.Find("CuffPressure/MDL_O_PMAX").GetComponent<Text>();
-        // the monitoring value that the scene's Ppeak display writes (its writer is not in the source)
-        ppeak.text = "25";
-        Commands.Run("wait 6");
-        Assert.Equal("25", Read("CuffPressure/Value"));
-        ppeak.text = "12";
-        Commands.Run("wait 3");
+        foreach (string c in new[] { "click StartVentilation", "click Button Main Top Modes", "wait 0.1", "click PCV+", "click ModesWindow/Confirm", "click Button Main Bottom Controls", "wait 0.1" })
+            Commands.Run(c);
+        Step("ControlsWindow/Controls/Pcontrol", "Minus", 5);
+        Commands.Run("wait 20");
+        Assert.InRange(int.Parse(Read("CuffPressure/MDL_O_PMAX")), 14, 16);
         Assert.Equal("20", Read("CuffPressure/Value"));
-        ppeak.text = "45";
-        Step("AlarmLimits/Cuff_Pressure_max", "Minus", 5);
+        Step("ControlsWindow/Controls/Pcontrol", "Plus", 10);
+        Commands.Run("wait 20");
+        Assert.InRange(int.Parse(Read("CuffPressure/MDL_O_PMAX")), 25, 27);
+        Assert.Equal(Read("CuffPressure/MDL_O_PMAX"), Read("CuffPressure/Value"));
+        Step("AlarmLimits/Cuff_Pressure_max", "Minus", 8);
         Commands.Run("wait 3");
-        Assert.Equal("25", Read("AlarmLimits/Cuff_Pressure_max/Value"));
-        Assert.Equal("25", Read("CuffPressure/Value"));
+        Assert.Equal("22", Read("AlarmLimits/Cuff_Pressure_max/Value"));
+        Assert.Equal("22", Read("CuffPressure/Value"));
     }
 
     [Theory]
