@@ -252,6 +252,17 @@ public static partial class Scenes
         Transform limits = Add("AlarmLimits", canvas).transform;
         string[] ids = { "Pressure_high", "Pressure_low", "Vt_high", "Vt_low", "ExpMinVol_high", "ExpMinVol_low", "fTotal_high", "fTotal_low", "Apnea_time" };
         foreach (string id in ids) ControlRow(limits, id);
+        // the bars of the limits, each showing the measured value between its high and low limit
+        foreach (var (limit, measured) in new[] { ("Pressure", "MDL_O_PMAX"), ("Vt", "MDL_O_VT"), ("ExpMinVol", "MDL_O_V_EXP_MIN"), ("fTotal", "MDL_O_F_TOTAL") })
+            foreach (string end in new[] { "_high", "_low" })
+            {
+                ButtonRefHolder row = limits.Find(limit + end).GetComponent<ButtonRefHolder>();
+                BarView bar = Add<BarView>("Bar", row.transform);
+                bar.unity_ID_Max = limit + "_high";
+                bar.unity_ID_Min = limit + "_low";
+                row.bar = bar.gameObject;
+                row.sParamCurrentForBar = measured;
+            }
 
         // the loudness layer: the loudness control with its value and triangle
         GameObject layer = Add("LoudnessLayer", canvas);

@@ -37,6 +37,9 @@ public class AlarmsTests
         Load(isC6);
         Commands.Run("click StartVentilation");
         Commands.Run("wait 15");
+        string ppeak = VentilatorLogic.Instance.monitorLogic.GetMonitoredParam("MDL_O_PMAX").GetCurrentValueString();
+        Assert.NotEqual("---", ppeak);
+        Assert.Equal(ppeak, Read("AlarmLimits/Pressure_low/Bar/currentValText"));
         Step("AlarmLimits/Pressure_low", "Plus", 30);
         Assert.Equal("35", Read("AlarmLimits/Pressure_low/Value"));
         Assert.Contains("Pressure (low) 5 -> 35 mbar", Commands.Run("show EventLog/Events"));
