@@ -266,7 +266,11 @@ public static partial class Scenes
             float seconds = hours * 3600f;
             AddButton("TrendTime_" + hours + "h", trendTime.transform, () => { trendTime.ChangeTrendTimeToSend(seconds); trendTime.SetTrendTime(); });
         }
-        Add<TrendCursorControl>("TrendCursor", canvas);
+        TrendCursorControl cursor = Add<TrendCursorControl>("TrendCursor", canvas);
+        // the cursor's arrow buttons: a minute back or forward over the trends, and back to live
+        Add<Button>("CursorBack", cursor.transform).onClick.AddListener(() => cursor.MoveCursor(-60f));
+        Add<Button>("CursorForward", cursor.transform).onClick.AddListener(() => cursor.MoveCursor(60f));
+        Add<Button>("CursorLive", cursor.transform).onClick.AddListener(cursor.SetLive);
 
         // What a field shows: the selector opened by clicking a field, with its tabs
         GameObject selector = Add("FieldContentSelector", canvas);

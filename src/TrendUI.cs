@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Shows the trend of one or two monitored values over the chosen time range: a name label with
-/// the latest value for each, the unit, the y-axis scale of the trend and the minutes on the x-axis.
+/// the value at the trend cursor for each (the latest while live), the unit, the y-axis scale of the trend and the minutes on the x-axis.
 /// The points come from the TrendManager, one a second, whenever the monitor has a new trend value.
 /// </summary>
 public class TrendUI : MonoBehaviour
@@ -30,6 +30,7 @@ public class TrendUI : MonoBehaviour
     private TrendManager myTrendManager;
     private Dictionary<string, string> paramKeyToLabel = new Dictionary<string, string>();
     private string trendKey = "";
+    private int cursorPoints = 0;   // the trend cursor: points before the latest one (0 while live)
 
     private float yMin = 0f;
     private float yMax = 1f;
@@ -92,6 +93,7 @@ public class TrendUI : MonoBehaviour
             myTrendManager.OnRedrawAxis += OnRedrawAxis;
         }
         EventSystemExtension.ChangeTrendTimeRange.AddListener(OnChangeTimeRange);
+        EventSystemExtension.ChangeTrendCursorMode.AddListener(OnChangeTrendCursor);
 
         ReadRange();
         CalcValues();
@@ -150,6 +152,7 @@ public class TrendUI : MonoBehaviour
             myTrendManager.OnRedrawAxis -= OnRedrawAxis;
         }
         EventSystemExtension.ChangeTrendTimeRange.RemoveListener(OnChangeTimeRange);
+        EventSystemExtension.ChangeTrendCursorMode.RemoveListener(OnChangeTrendCursor);
         DeleteLabels();
         if (myRenderTexture != null)
         {
@@ -183,6 +186,13 @@ public class TrendUI : MonoBehaviour
         CalcValues();
         CreateLabels();
         ReadData();
+    }
+
+    // The cursor step in seconds, one point a second; LIVE takes the cursor back to the latest point
+    void OnChangeTrendCursor(float increment)
+    {
+        cursorPoints = increment == TrendCursorControl.LIVE ? 0 : Mathf.Clamp(cursorPoints - Mathf.RoundToInt(increment), 0, Mathf.Max(0, valueXVals.Count - 1));
+        UpdateValueLabels();
     }
 
     void ReadRange()
@@ -239,7 +249,7 @@ public class TrendUI : MonoBehaviour
         {
             string value = Parameter.INVALID_VALUE_DISPLAY;
             if (i < valueDataPoints.Count && valueDataPoints[i].Count > 0)
-                value = ps[i].formatValue(valueDataPoints[i][valueDataPoints[i].Count - 1]);
+                value = ps[i].formatValue(valueDataPoints[i][Mathf.Max(0, valueDataPoints[i].Count - 1 - cursorPoints)]);
             valueLabels[i].text = GetLabel(ps[i]) + " : " + value;
         }
         if (TimeLabel != null)

@@ -97,6 +97,22 @@ public class LayoutTests
     }
 
     [Fact]
+    public void TrendCursorShowsTheEarlierValueAndLiveTheLatest()
+    {
+        Ventilate(true, 1);
+        foreach (string c in new[] { "click Dynamic Lung", "click Tab_Trends", "click Trend_VT", "wait 70", "click Button Main Bottom Controls", "wait 0.1",
+            "click ControlsWindow/Controls/VT", "set ControlEditor/Slider 250", "wait 0.1", "click ControlEditor/Confirm", "wait 40" })
+            Commands.Run(c);
+        Text name = Object.FindObjectOfType<TrendUI>().GetComponentsInChildren<Text>().First(t => t.name == "Name");
+        int VT() { return int.Parse(name.text.Substring("VT : ".Length)); }
+        Assert.InRange(VT(), 150, 400);
+        Commands.Run("click TrendCursor/CursorBack");
+        Assert.InRange(VT(), 450, 900);
+        Commands.Run("click TrendCursor/CursorLive");
+        Assert.InRange(VT(), 150, 400);
+    }
+
+    [Fact]
     public void TrendsAfterPcuffOpenTheirOwnValue()
     {
         Ventilate(true, 1);
