@@ -17,6 +17,29 @@ public class CustomUIButton_PVManeuver : CustomUIButton
     /// </summary>
     public UnityEvent ToExecuteOnSetRegular;
 
+    void OnEnable()
+    {
+        EventSystemExtension.EndPVTool.AddListener(OnManeuverEnded);
+        EventSystemExtension.CancelPVTool.AddListener(OnManeuverEnded);
+    }
+
+    void OnDisable()
+    {
+        EventSystemExtension.EndPVTool.RemoveListener(OnManeuverEnded);
+        EventSystemExtension.CancelPVTool.RemoveListener(OnManeuverEnded);
+    }
+
+    /// <summary>
+    /// The maneuver has ended or was cancelled: back to REGULAR, so the next click starts a new one
+    /// </summary>
+    private void OnManeuverEnded()
+    {
+        if (curButtonState.Equals(ButtonState.Active))
+        {
+            ChangeStatus_Regular();
+        }
+    }
+
     /// <summary>
     /// onClick-call
     /// </summary>

@@ -144,6 +144,9 @@ public class ModesTests
             seen.Clear();
             Run("wait 10", "click Tools/PVTool/PVManeuver", "wait 30");
             Assert.Equal(new[] { "StartPVTool", "EndPVTool" }, seen);
+            seen.Clear();
+            Run("click Tools/PVTool/PVManeuver", "wait 12");
+            Assert.Equal(new[] { "StartPVTool" }, seen);
         }
         finally
         {
