@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Shows the trend of one or two monitored values over the chosen time range: a name label with
-/// the value at the trend cursor for each (the latest while live), the unit, the y-axis scale of the trend and the minutes on the x-axis.
+/// the value at the trend cursor for each (the latest while live), the unit, the y-axis scale of the
+/// trend and the minutes on the x-axis.
 /// The points come from the TrendManager, one a second, whenever the monitor has a new trend value.
 /// </summary>
 public class TrendUI : MonoBehaviour
