@@ -82,6 +82,10 @@ public static partial class Scenes
         GameObject lung = Add("Lung", templates.transform);
         GameObject checkSettings = Add("CheckSettings", templates.transform);
         GameObject monitoring = Add("Monitoring", templates.transform);
+        // the measured values of the monitoring panel, each text named after its monitored value
+        foreach (string id in new[] { "MDL_O_PMAX", "MDL_O_P_MEAN", "MDL_O_P_PLAT", "PEEP", "MDL_O_VT", "VTE", "MDL_O_V_EXP_MIN",
+            "MDL_O_F_TOTAL", "MDL_O_F_SPONT", "MDL_O_OXYGEN", "MDL_O_ETCO2" })
+            Add<Text>(id, monitoring.transform).gameObject.AddComponent<GetParamValueForText>().param = id;
         ASVGraph asvGraph = Add<ASVGraph>("ASVGraphPanel", templates.transform);
         Image blueSquare = Add<Image>("MainField_BlueSquare", asvGraph.transform);
         blueSquare.rectTransform.sizeDelta = new Vector2(400, 240);
@@ -242,7 +246,11 @@ public static partial class Scenes
             float seconds = hours * 3600f;
             AddButton("TrendTime_" + hours + "h", trendTime.transform, () => { trendTime.ChangeTrendTimeToSend(seconds); trendTime.SetTrendTime(); });
         }
-        Add<TrendCursorControl>("TrendCursor", canvas);
+        TrendCursorControl cursor = Add<TrendCursorControl>("TrendCursor", canvas);
+        // the cursor's arrow buttons: a minute back or forward over the trends, and back to live
+        Add<Button>("CursorBack", cursor.transform).onClick.AddListener(() => cursor.MoveCursor(-60f));
+        Add<Button>("CursorForward", cursor.transform).onClick.AddListener(() => cursor.MoveCursor(60f));
+        Add<Button>("CursorLive", cursor.transform).onClick.AddListener(cursor.SetLive);
 
         // What a field shows: the selector opened by clicking a field, with its tabs
         GameObject selector = Add("FieldContentSelector", canvas);
