@@ -2114,6 +2114,8 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
                     break;
                 case ModeControlID.BODYHEIGHT_INCH:
                     {
+                        if (!events.contains(ParameterEvents.USER))
+                            break;
                         float bodyHeight = sender.GetValue() * 2.54f;
                         m_patientModel.setHeight_cm(bodyHeight, m_standBy);
                         m_Controls[(int)ModeControlID._FIRST].SetValue(bodyHeight);

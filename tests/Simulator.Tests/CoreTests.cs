@@ -70,6 +70,10 @@ public class CoreTests
         float female = pl.GetParam(ModeControlID.IBW).GetCurrentValueFloat();
         Assert.InRange(female, 70f, 72f);
         Assert.Equal(female, VentilatorLogic.Instance.patientModel.getIBW(), 1);
+        pl.GetParam(ModeControlID.BODYHEIGHT_CM).ChangeValue(172f);
+        Commands.Run("click StandbyMenu/HeightPlus");
+        Assert.Equal("174", Commands.Find("StandbyMenu/Height_cm/Value").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(VentilatorLogic.Instance.patientModel.calculateIBW(1, 174f), pl.GetParam(ModeControlID.IBW).GetCurrentValueFloat(), 2);
         float adultRate = pl.GetParam(ModeControlID.RATE_BPM).GetCurrentValueFloat();
         pl.GetParam(ModeControlID.BODYHEIGHT_CM).ChangeValue(110f);
         Assert.True(pl.GetParam(ModeControlID.RATE_BPM).GetCurrentValueFloat() > adultRate, "the rate default follows the smaller IBW");
