@@ -57,7 +57,14 @@ public static class Commands
 
     static string Set(GameObject go, string value)
     {
-        if (go.GetComponent<Slider>() is Slider s) s.value = Float(value);
+        if (go.GetComponent<Slider>() is Slider s)
+        {
+            // a user's drag: pressed, moved, released
+            var drag = new PointerEventData(EventSystem.current) { pointerPress = go, position = Input.mousePosition };
+            ExecuteEvents.Execute(go, drag, ExecuteEvents.pointerDownHandler);
+            s.value = Float(value);
+            ExecuteEvents.Execute(go, drag, ExecuteEvents.pointerUpHandler);
+        }
         else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = bool.Parse(value);
         else if (go.GetComponent<Dropdown>() is Dropdown d) d.value = int.Parse(value);
         else if (go.GetComponent<InputField>() is InputField f) { f.ActivateInputField(); f.text = value; f.DeactivateInputField(); }

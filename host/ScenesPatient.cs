@@ -102,6 +102,9 @@ public static partial class Scenes
         s_paramRows.Add(row.param);
         ModifyCustomModeParamDirect p = row.param;
         row.slider.onValueChanged.AddListener(p.OnValueChanged);
+        UnityEngine.Events.UnityEvent release = new UnityEngine.Events.UnityEvent();
+        release.AddListener(p.OnValueChangeEnded);
+        row.slider.gameObject.AddComponent<SliderExtension>().Set("onUp", new[] { release }).Set("onDown", new UnityEngine.Events.UnityEvent[0]);
         AddButton("Minus", t, p.Decrease);
         AddButton("Plus", t, p.Increase);
         return row;

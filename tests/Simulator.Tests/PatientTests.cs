@@ -37,6 +37,9 @@ public class PatientTests
         Commands.Run("wait 15");
         Assert.Equal("30", Read("PatientTab/PatientSettings/Resistance/Value"));
         Assert.True(Measured(mdl_outNum_full_set.MDL_O_R_INSP) > rAt20 + 5, "measured resistance follows");
+        Commands.Run("set PatientTab/PatientSettings/Resistance/Slider 40");
+        Commands.Run("wait 20");
+        Assert.Equal("40", Read("PatientTab/PatientSettings/Resistance/Value"));
     }
 
     [Theory]
