@@ -77,6 +77,16 @@ public class PatientActivitySwitch : MonoBehaviour
     public float SwitchSpeedMultiplier { get => f_switchSpeedMultiplier; set => f_switchSpeedMultiplier = value; }
     public string CurrentStatus { get => str_curStatus; }
 
+    void Awake()
+    {
+        EventSystemExtension.ChangeScenario.AddListener(RefreshValues);
+    }
+
+    void OnDestroy()
+    {
+        EventSystemExtension.ChangeScenario.RemoveListener(RefreshValues);
+    }
+
     public void RefreshValues()
     {
         if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Running))

@@ -110,6 +110,7 @@ public class PatientTests
         Commands.Run("click ScenarioButtons/ScenarioButton2");
         Assert.True(Commands.Find("ScenarioButtons/ScenarioButton1").GetComponent<Button>().interactable);
         Assert.Equal("Male", Commands.Find("PatientGender").GetComponent<Image>().sprite.name);
+        Assert.Equal("Active", Read("StandbyMenu/PatientSettings/Activity/Status"));
         Commands.Run("click PlayRunStop/Run");
         Commands.Run("send ScenarioGUI SetChapterIndex 1");
         Commands.Run("click PlayRunStop/Stop");
