@@ -71,6 +71,11 @@ namespace VentBackend
             m_AsvOutput = new float[asvCount];
             for (int i = 0; i < m_Values.Length; i++)
                 m_Values[i] = INVALID;
+            // the blood gases are the patient's own from the start, before the first breath
+            m_Values[(int)mdl_outNum_full_set.MDL_O_PAO2] = m_Patient.PaO2;
+            m_Values[(int)mdl_outNum_full_set.MDL_O_PACO2] = m_Patient.PaCO2;
+            fillAsvOutput();
+            m_Sink.writePerBreathData(TriggerType.VOID, (float[])m_Values.Clone(), (float[])m_AsvOutput.Clone());
             m_SetPeep = 0f;
             m_Volume = m_Patient.Compliance * m_SetPeep;
             m_LastC = m_Patient.Compliance;

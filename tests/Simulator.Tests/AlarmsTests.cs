@@ -142,6 +142,28 @@ public class AlarmsTests
         finally { PlayerPrefs.DeleteKey("CO2"); }
     }
 
+    static float PaO2(int row) { return float.Parse(Read("BloodGas/Content/Row(Clone) -- " + row + "/PaO2").Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture); }
+
+    [Fact]
+    public void PaO2IsThePatientsBeforeTheFirstBreathAndRisesWithTheOxygen()
+    {
+        Load(true);
+        Commands.Run("click BloodGas/Analyze");
+        Assert.InRange(PaO2(0), 60f, 120f);
+        Commands.Run("click StartVentilation");
+        Commands.Run("click Button Main Bottom Controls");
+        foreach (int oxygen in new[] { 60, 100 })
+        {
+            Commands.Run("click ControlsWindow/Controls/Oxygen");
+            Commands.Run("set ControlEditor/Slider " + oxygen);
+            Commands.Run("wait 0.2");
+            Commands.Run("click ControlEditor/Confirm");
+            Commands.Run("wait 60");
+            Commands.Run("click BloodGas/Analyze");
+        }
+        Assert.True(PaO2(2) > PaO2(1) + 100f, "PaO2 rises with the oxygen");
+    }
+
     [Fact]
     public void CuffPressureFollowsPpeakWithinMaxAndMinimum()
     {
