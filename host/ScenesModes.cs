@@ -84,6 +84,8 @@ public static partial class Scenes
             case "VT": return "LM_LanguageID_Label_PtCapVT";
             case "TI": return "LM_LanguageID_Label_PtCapTinsp";
             case "I_2_E": return "LM_LanguageID_Label_PtCapIE";
+            case "Peak_flow": return "LM_LanguageID_Label_PtCapPeakFlow";
+            case "Tip": return "LM_LanguageID_Label_PtCapTip";
             case "Percent_MinVol": return "LM_LanguageID_Label_PtCapPrentageMinVol";
             case "Pasvlimit": return "LM_LanguageID_Label_PtCapPASVLimit";
             case "Phigh_APRV": case "Phigh_DuoPAP": return "LM_LanguageID_Label_PtCapPhigh";

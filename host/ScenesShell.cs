@@ -26,7 +26,7 @@ public static partial class Scenes
         ShellRadio("Height", menu, "cmCode", "startup_height_h", codes.SetHeightCode,
             new[] { "cm", "inches" }, new[] { "LM_LanguageID_Label_PtUnitscm", "LM_LanguageID_Label_PtUnitinch" });
         ShellRadio("Timing", menu, "TICode", "startup_timing_h", codes.SetBreathTimingString,
-            new[] { "TI", "I_2_E", "Peak_flow" }, new[] { "LM_LanguageID_Label_PtCapTinsp", "LM_LanguageID_Label_PtCapIE", null });
+            new[] { "TI", "I_2_E", "Peak_flow" }, new[] { "LM_LanguageID_Label_PtCapTinsp", "LM_LanguageID_Label_PtCapIE", "LM_LanguageID_Label_PtCapPeakFlow" });
         ShellRadio("Pressure", menu, "pressure", "startup_pressure_h", codes.SetPressureCode,
             new[] { "cmH2O", "hPa", "mbar" },
             new[] { "LM_LanguageID_Label_PtUnitPressurecmH20", "LM_LanguageID_Label_PtUnitPressurehPa", "LM_LanguageID_Label_PtUnitPressurembar" });

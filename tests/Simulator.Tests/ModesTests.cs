@@ -98,6 +98,7 @@ public class ModesTests
             Load(true);
             Run("click Button Main Bottom Controls", "wait 0.1");
             Assert.Equal("hPa", Text("ControlsWindow/Controls/PEEP/Unit"));
+            Assert.Equal("b/min", Text("ControlsWindow/Controls/Rate/Unit"));
             Assert.Equal("kPa", Text("ControlsWindow/Controls/PetCO2_high/Unit"));
             Assert.True(float.Parse(Text("ControlsWindow/Controls/PetCO2_high/Value"), System.Globalization.CultureInfo.InvariantCulture) < 15f);
             Assert.Equal("inch", Text("StandbyMenu/Height_cm/Unit"));
