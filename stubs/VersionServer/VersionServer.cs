@@ -26,6 +26,9 @@ public sealed class VersionServer : IDisposable
     /// <summary>How many times the version file has been served.</summary>
     public int FilesServed { get; private set; }
 
+    /// <summary>The path of the versioning file asked for last (it names the product, C6 or C3).</summary>
+    public string VersioningPath { get; private set; }
+
     /// <summary>Serves the version file at versionFile on the port (0: a free port).</summary>
     public VersionServer(string versionFile, int port = 0)
     {
@@ -62,7 +65,10 @@ public sealed class VersionServer : IDisposable
             string path = context.Request.Url.AbsolutePath;
             string body = null;
             if (path.EndsWith("/versioning-file-android.json") || path.EndsWith("/versioning-file.json"))
+            {
                 body = "{\"@identifier\": \"" + Identifier + "\"}";
+                VersioningPath = path;
+            }
             else if (path == "/dam/jcr:" + Identifier)
             {
                 body = File.ReadAllText(m_versionFile);

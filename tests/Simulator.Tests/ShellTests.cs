@@ -253,6 +253,7 @@ public class ShellTests
             FreshPrefs();
             Load(1, true, 1f);
             Assert.True(WaitFor(() => server.FilesServed > 0));
+            Assert.EndsWith("/C6/versioning-file-android.json", server.VersioningPath);
             System.Threading.Thread.Sleep(200);
             Commands.Run("wait 1");
             Assert.False(Active("UpdateDialog"));
