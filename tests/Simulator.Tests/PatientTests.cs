@@ -132,6 +132,7 @@ public class PatientTests
 
         Commands.Run("click ScenarioCatalogue/Content/Scenario3/Description");
         Assert.Equal("Weaning", Read("ScenarioCatalogue/Description/Title"));
+        Assert.NotEmpty(Read("ScenarioCatalogue/Description/Text"));
         Commands.Run("click ScenarioCatalogue/Content/Scenario3/Play");
         Assert.Equal(3, VentilatorLogic.Instance.patientModel.getCurrentScenario());
         Assert.False(Commands.Find("ScenarioButtons/ScenarioButton3").GetComponent<Button>().interactable);
