@@ -37,6 +37,9 @@ public class PatientTests
         Commands.Run("wait 15");
         Assert.Equal("30", Read("PatientTab/PatientSettings/Resistance/Value"));
         Assert.True(Measured(mdl_outNum_full_set.MDL_O_R_INSP) > rAt20 + 5, "measured resistance follows");
+        Commands.Run("set PatientTab/PatientSettings/Resistance/Slider 40");
+        Commands.Run("wait 20");
+        Assert.Equal("40", Read("PatientTab/PatientSettings/Resistance/Value"));
     }
 
     [Theory]
@@ -107,6 +110,7 @@ public class PatientTests
         Commands.Run("click ScenarioButtons/ScenarioButton2");
         Assert.True(Commands.Find("ScenarioButtons/ScenarioButton1").GetComponent<Button>().interactable);
         Assert.Equal("Male", Commands.Find("PatientGender").GetComponent<Image>().sprite.name);
+        Assert.Equal("Active", Read("StandbyMenu/PatientSettings/Activity/Status"));
         Commands.Run("click PlayRunStop/Run");
         Commands.Run("send ScenarioGUI SetChapterIndex 1");
         Commands.Run("click PlayRunStop/Stop");
@@ -128,6 +132,7 @@ public class PatientTests
 
         Commands.Run("click ScenarioCatalogue/Content/Scenario3/Description");
         Assert.Equal("Weaning", Read("ScenarioCatalogue/Description/Title"));
+        Assert.NotEmpty(Read("ScenarioCatalogue/Description/Text"));
         Commands.Run("click ScenarioCatalogue/Content/Scenario3/Play");
         Assert.Equal(3, VentilatorLogic.Instance.patientModel.getCurrentScenario());
         Assert.False(Commands.Find("ScenarioButtons/ScenarioButton3").GetComponent<Button>().interactable);
