@@ -105,33 +105,6 @@ public static partial class Scenes
         if (debugValues != null) app.list_debugObjects.Add(debugValues.gameObject);
         Add<PerformanceSetter>("PerformanceSetter");
 
-        // Trial: the corner message, the expired menu and the mini login
-        Transform trial = Add("TrialCanvas", canvas).transform;
-        ShellStretch(trial);
-        Text trialText = Add<Text>("TrialVersion", trial);
-        trialText.gameObject.SetActive(false);
-        CanvasGroup expired = ShellWindow("TrialExpiredMenu", trial);
-        ShellLabel("Message", expired.transform, "startup_trialexpired_h");
-        Button redirect = AddButton("LoginRedirect", expired.transform, app.OnRedirectionToQuasavel);
-        ShellTranslate(redirect.GetComponentInChildren<Text>(true), "startup_login_btn");
-        ShellTranslate(AddButton("ReadManual", expired.transform, app.OnReadManual).GetComponentInChildren<Text>(true), "startup_manual_btn");
-        ShellTranslate(AddButton("Quit", expired.transform, app.OnQuit).GetComponentInChildren<Text>(true), "startup_quit_btn");
-        CanvasGroup login = ShellWindow("MiniLoginMenu", trial);
-        ShellLabel("UserNameLabel", login.transform, "startup_username_h");
-        InputField user = Add<InputField>("UserName", login.transform);
-        ShellLabel("PasswordLabel", login.transform, "startup_password_h");
-        InputField password = Add<InputField>("Password", login.transform);
-        password.contentType = InputField.ContentType.Password;
-        ShellCheckbox<RememberMe>("RememberMe", login.transform, "startup_rememberme_h", false);
-        Button loginButton = AddButton("Login", login.transform, app.OnLogin);
-        ShellTranslate(loginButton.GetComponentInChildren<Text>(true), "startup_login_btn");
-        GameObject loginLoading = ShellLabel("LoginLoading", login.transform, "startup_loading_h").gameObject;
-        loginLoading.SetActive(false);
-        app.Set("go_trialCanvas", trial.gameObject).Set("txt_trialVersion", trialText)
-            .Set("cgr_trialExpiredMenu", expired).Set("cgr_miniLoginMenu", login)
-            .Set("btn_redirectionToQuasavel", redirect).Set("btn_login", loginButton).Set("go_loginLoading", loginLoading)
-            .Set("if_credentials", user).Set("if_password", password);
-
         // The monitoring windows that the bug report shows
         GameObject monitoring = Add("MonitoringWindow", canvas);
         app.Set("go_monitoringWindow", monitoring);
@@ -184,6 +157,33 @@ public static partial class Scenes
         Button config = AddButton("ConfigButton", canvas, null);
         config.onClick.AddListener(config.gameObject.AddComponent<ConfigButton>().LoadScene);
         ShellTranslate(config.GetComponentInChildren<Text>(true), "startup_config_btn");
+
+        // Trial: the corner message, the expired menu and the mini login, drawn over all the rest
+        Transform trial = Add("TrialCanvas", canvas).transform;
+        ShellStretch(trial);
+        Text trialText = Add<Text>("TrialVersion", trial);
+        trialText.gameObject.SetActive(false);
+        CanvasGroup expired = ShellWindow("TrialExpiredMenu", trial);
+        ShellLabel("Message", expired.transform, "startup_trialexpired_h");
+        Button redirect = AddButton("LoginRedirect", expired.transform, app.OnRedirectionToQuasavel);
+        ShellTranslate(redirect.GetComponentInChildren<Text>(true), "startup_login_btn");
+        ShellTranslate(AddButton("ReadManual", expired.transform, app.OnReadManual).GetComponentInChildren<Text>(true), "startup_manual_btn");
+        ShellTranslate(AddButton("Quit", expired.transform, app.OnQuit).GetComponentInChildren<Text>(true), "startup_quit_btn");
+        CanvasGroup login = ShellWindow("MiniLoginMenu", trial);
+        ShellLabel("UserNameLabel", login.transform, "startup_username_h");
+        InputField user = Add<InputField>("UserName", login.transform);
+        ShellLabel("PasswordLabel", login.transform, "startup_password_h");
+        InputField password = Add<InputField>("Password", login.transform);
+        password.contentType = InputField.ContentType.Password;
+        ShellCheckbox<RememberMe>("RememberMe", login.transform, "startup_rememberme_h", false);
+        Button loginButton = AddButton("Login", login.transform, app.OnLogin);
+        ShellTranslate(loginButton.GetComponentInChildren<Text>(true), "startup_login_btn");
+        GameObject loginLoading = ShellLabel("LoginLoading", login.transform, "startup_loading_h").gameObject;
+        loginLoading.SetActive(false);
+        app.Set("go_trialCanvas", trial.gameObject).Set("txt_trialVersion", trialText)
+            .Set("cgr_trialExpiredMenu", expired).Set("cgr_miniLoginMenu", login)
+            .Set("btn_redirectionToQuasavel", redirect).Set("btn_login", loginButton).Set("go_loginLoading", loginLoading)
+            .Set("if_credentials", user).Set("if_password", password);
     }
 
     /// <summary>The services of both scenes: analytics and the translation table.</summary>
