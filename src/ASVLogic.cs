@@ -42,6 +42,7 @@ internal class ASVLogic
 		// IBW of starup control
 		Parameter startup = m_ParameterLogic.GetStartupParam(VentBackend.StartupControlID.IBW);
 		m_IBW = startup.GetCurrentValueFloat();
+		m_Vt_SafetyMin = 2 * C_VDS_PER_KG * m_IBW;
 		startup.registerEventHandler(onStartupValueChanged);
 
 		// Changes to startup control ActiveMode
@@ -51,6 +52,7 @@ internal class ASVLogic
 		// Let us see if we have a mode control MINVOL_PCT and register ourselves...
 		setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(VentBackend.UnityID.CTL_UID[(int)VentBackend.ModeControlID.MINVOL_PC]));
 
+		updateMVPercent();
 		updateMVTarget();
 	}
 
