@@ -25,6 +25,7 @@ public class AccessLevelLock : MonoBehaviour
       if (userLevel.Equals(Object_User.UserAccessLevel.NONE))
       {
         Deny();
+        return;
       }
 
       if (userLevel >= feature.GetAccessLevel(featureID))
