@@ -58,7 +58,7 @@ public class AdditionalControlsInfo : MonoBehaviour {
 	void OnModeChange()
 	{
 		string modeName = VentilatorLogic.Instance.activeModeName;
-		ResolveModeChange(modeName);
+		if (!b_isVirtual) ResolveModeChange(modeName);
 	}
 
 
@@ -68,7 +68,7 @@ public class AdditionalControlsInfo : MonoBehaviour {
 	void OnVirtualModeChange()
 	{
 		string modeName = VentilatorLogic.Instance.virtualModeName;
-		ResolveModeChange(modeName);
+		if (b_isVirtual) ResolveModeChange(modeName);
 	}
 
 
