@@ -125,10 +125,9 @@ public class AlarmSoundManager : MonoBehaviour {
 				{
 					if(previousAlarm != null)
 					{
-						if(currentAlarm.AlarmId != previousAlarm.AlarmId &&
-							currentAlarmTimeStamp != previousTimeStamp && 
-							currentAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE && 
-							previousAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE)
+						if((currentAlarm.AlarmId != previousAlarm.AlarmId ||
+							currentAlarmTimeStamp != previousTimeStamp) && 
+							currentAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE)
 						{
 							StartNewAlarm();
 						}
@@ -167,8 +166,8 @@ public class AlarmSoundManager : MonoBehaviour {
 					if(silenceCountDownText != null && silenceCountDownText.IsActive())
 					{
 						silenceCountDownText.gameObject.SetActive(false);
-                        img_hardKey.color = col_white;
 					}
+                    img_hardKey.color = col_white;
 				}
 			}
 		}
