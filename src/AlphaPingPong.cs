@@ -25,8 +25,8 @@ public class AlphaPingPong : MonoBehaviour {
     private void Update()
     {
         // PingPong makes each leg of the sweep last f_duration seconds; SmoothStep eases it
-        // between the two bounds, then 1 is added.
-        Color newColor = new Color(txt_toPingPong.color.r, txt_toPingPong.color.g, txt_toPingPong.color.b, (1.0f + Mathf.SmoothStep(f_minValue, f_maxValue, Mathf.PingPong(Time.time / f_duration, 1.0f))));
+        // between the two bounds.
+        Color newColor = new Color(txt_toPingPong.color.r, txt_toPingPong.color.g, txt_toPingPong.color.b, Mathf.SmoothStep(f_minValue, f_maxValue, Mathf.PingPong(Time.time / f_duration, 1.0f)));
         txt_toPingPong.color = newColor;
     }
 }
