@@ -54,6 +54,22 @@ public class BackupEnableBtn : MonoBehaviour
 
 
   /// <summary>
+  /// Removes callbacks when the button is destroyed.
+  /// </summary>
+  void OnDestroy()
+  {
+    if (!b_isVirtual)
+    {
+      EventSystemExtension.ModeChange.RemoveListener(OnModeChange);
+    }
+    else
+    {
+      EventSystemExtension.VirtualModeChange.RemoveListener(OnVirtualModeChange);
+    }
+  }
+
+
+  /// <summary>
   /// Callback for the active mode change
   /// Decides whether or not the backup button should be turned on or off.
   /// </summary>
