@@ -122,6 +122,8 @@ public class BugReport : MonoBehaviour
             else
             {
                 Debug.LogError("ERROR");
+                HideLoading();
+                EventSystemExtension.TriggerChangeTimeScale(1);
             }
         }));
     }
@@ -298,8 +300,9 @@ public class BugReport : MonoBehaviour
         string body = "The user " + MANAGER_UserManagement.Instance.CurrentUser.UserName +
             " has submitted a bug report on: " +
             DateTime.Now.ToLongDateString() + " - " + DateTime.Now.ToShortTimeString() + ". See attached files.";
+        bool sent = false;
         yield return StartCoroutine(OnSendEmailThroughWebClient((value) => {
-
+            sent = value.Key;
             if (value.Key)
             {
                 Debug.LogWarning("SUCCESS: " + value.Value);
@@ -312,7 +315,7 @@ public class BugReport : MonoBehaviour
         Debug.LogWarning("BUG REPORT 8");
 
         yield return new WaitForSecondsRealtime(2);
-        toReturn(true);
+        toReturn(sent);
         Debug.LogWarning("BUG REPORT 9");
         yield return null;
     }
