@@ -269,7 +269,10 @@ public class ButtonRefHolder : MonoBehaviour
             if (PlayerPrefs.GetString("cmCode") == "inches")
             {
                 unity_ID = "Height_inch";
-                VentilatorLogic.Instance.myPM.getPatientHeightInch();
+                if (VentilatorLogic.Instance != null)
+                {
+                    VentilatorLogic.Instance.myPM.getPatientHeightInch();
+                }
             }
         }
 
@@ -515,6 +518,7 @@ public class ButtonRefHolder : MonoBehaviour
                             if (!Mathf.Approximately(thisVal + 10, otherVal))
                             {
                                 VentilatorLogic.Instance.parameterLogic.GetParam("Pasvlimit").ChangeValue(otherVal - 10);
+                                thisVal = otherVal - 10;
                             }
 
                             if (otherVal < thisVal + 10)
