@@ -298,6 +298,11 @@ public class ButtonRefList : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        EventSystemExtension.ModeChange.RemoveListener(CheckModeForButtons);
+    }
+
     void Update()
     {
         
