@@ -42,6 +42,11 @@ public class ChangeCurveTiming : MonoBehaviour
         }
     }
 
+  void OnDestroy()
+  {
+    EventSystemExtension.ChangeTimeScale.RemoveListener(OnChangeTime);
+  }
+
   public void CheckValues()
   {
 
