@@ -10,7 +10,10 @@ public class ChangeToCurrentLangCode : MonoBehaviour
     void Start()
     {
         d.onValueChanged.AddListener(delegate {
-            FindObjectOfType<LangScript>().LangChanged();
+            foreach (LangScript ls in FindObjectsOfType<LangScript>())
+            {
+                ls.LangChanged();
+            }
         });
 
         myText = gameObject.GetComponent<Text>();
