@@ -11,6 +11,7 @@ public class CircleTurn : MonoBehaviour
 
 	void OnGUI()
     {
-		transform.Rotate(Vector3.forward * Time.deltaTime * speed);
+		if (Event.current.type == EventType.Repaint)
+			transform.Rotate(Vector3.forward * Time.deltaTime * speed);
     }
 }

@@ -255,6 +255,15 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { Keep(text); return false; }
     }
 
+    /// <summary>The GUI event being handled: the player's one OnGUI pass a frame is the repaint.</summary>
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type { get { return EventType.Repaint; } }
+    }
+
+    public enum EventType { Repaint }
+
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) { return System.Text.Json.JsonSerializer.Deserialize<T>(json, new System.Text.Json.JsonSerializerOptions { IncludeFields = true }); }
