@@ -14,6 +14,7 @@ public class ColorChangeOnAlarm : MonoBehaviour
     }
 
     void Start() {
+        Main();
         VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
     }
 
