@@ -416,7 +416,7 @@ public class ComplianceEditor : MonoBehaviour
             float diff = Mathf.Clamp(Mathf.Abs(targetCompliance - currComp), 0, value);
             float newVal = currComp + ((b_increasing)? diff : -diff);
 
-            ref_bugReport.LogPatientEvent("Compliance from: " + newVal + " to: " + targetCompliance);
+            ref_bugReport.LogPatientEvent("Compliance from: " + currComp + " to: " + targetCompliance);
 			VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(str_modToChange, newVal);
 
             // Progress as a percentage of the starting value, signed by direction: from 1.0 to 1.1
@@ -492,6 +492,11 @@ public class ComplianceEditor : MonoBehaviour
 	/// </summary>
 	public void OnInterrupt()
 	{
+		if (cor_applyChanges != null)
+		{
+			StopCoroutine(cor_applyChanges);
+		}
+
 		if (cor_updateCompliance != null)
 		{
 			StopCoroutine(cor_updateCompliance);
