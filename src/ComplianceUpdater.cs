@@ -411,6 +411,7 @@ public class ComplianceUpdater : MonoBehaviour
         ref_scene.ResetMultipleIncrement();
 
         ref_sliderVirtValue.HideText();
+        ref_sceneSliderVirtValue.HideText();
         sli_initial_slider.fillRect = img_sliderFill.transform as RectTransform;
         sli_initial_slider.handleRect = go_sliderHandle.transform as RectTransform;
         go_sliderGhostHandle.SetActive(false);
