@@ -15,8 +15,8 @@ public class ConfirmMode : MonoBehaviour
     Button _myButton;
     Text _myText;
     private bool started = false;
-    public Color enabledTextColor = new Color(255f, 255f, 255f);
-    public Color disabledTextColor = new Color(21f, 55f, 104f);
+    public Color enabledTextColor = new Color(255f / 255f, 255f / 255f, 255f / 255f);
+    public Color disabledTextColor = new Color(21f / 255f, 55f / 255f, 104f / 255f);
     Dictionary<Button, string> ModeParam = new Dictionary<Button, string>();
 
     RadioButtonManager myRBManager;
