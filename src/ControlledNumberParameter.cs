@@ -112,12 +112,16 @@ public class ControlledNumberParameter : ControlledParameter {
                 for (int i = 0; i < m_dynamicMaxList.Length; i++) {
                     m_dynamicMaxList[i] = other.m_dynamicMaxList[i];
                 }
+            } else {
+                m_dynamicMaxList = null;
             }
             if (other.m_dynamicMinList != null) {
                 validateDynamicMinList();
                 for (int i = 0; i < m_dynamicMinList.Length; i++) {
                     m_dynamicMinList[i] = other.m_dynamicMinList[i];
                 }
+            } else {
+                m_dynamicMinList = null;
             }
             this.OffMode = other.OffMode;
             this.Min = other.Min;
@@ -232,7 +236,7 @@ public class ControlledNumberParameter : ControlledParameter {
         return 1;
     }
     public float GetEditValueResolution(bool increment) {
-        float v = GetCurrentEditValueFloat();
+        float v = m_State.IsEdit() ? m_editValue : m_value;
         if (!increment) {
             v -= 0.0001f;
         }
@@ -315,7 +319,7 @@ public class ControlledNumberParameter : ControlledParameter {
         {
             return Parameter.OFF_VALUE_DISPLAY;
         }
-        return (value).ToString(getFormatSpec(value), CultureInfo.InvariantCulture);
+        return (convert ? ConvertValue(value) : value).ToString(getFormatSpec(value), CultureInfo.InvariantCulture);
     }
 
     public override string GetCurrentValueString() {
@@ -543,7 +547,7 @@ public class ControlledNumberParameter : ControlledParameter {
     }
 
     public override float GetCurrentValuePercent() {
-        return m_range.getScaledPercent(GetCurrentEditValueFloat());
+        return m_range.getScaledPercent(m_State.IsEdit() ? m_editValue : m_value);
     }
     protected override void _beginPreset(VentModeID mode, float ibw) {
         if (m_presetRange == null) {
