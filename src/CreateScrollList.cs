@@ -103,7 +103,12 @@ public class CreateScrollList : MonoBehaviour
     {
         foreach (ElementButton eb in currentElements)
         {
-            Destroy(eb.gameObject);
+            Transform row = eb.transform;
+            while (row.parent != null && row.parent != contentPanel)
+            {
+                row = row.parent;
+            }
+            Destroy(row.parent == contentPanel ? row.gameObject : eb.gameObject);
         }
 
         currentElements.Clear();
@@ -132,6 +137,11 @@ public class CreateScrollList : MonoBehaviour
 
         ElementButton tempElementButton = newButton.GetComponent<ElementButton>();
 
+        if (tempElementButton == null)
+        {
+            tempElementButton = newButton.GetComponentInChildren<ElementButton>();
+        }
+
         Button button = newButton.GetComponentInChildren<Button>(); //This is the actual button behind the list entry, it has a lister attached
         button.name = item.keyName;
         tempElementButton.readThisName.text = item.readableName;
@@ -153,7 +163,7 @@ public class CreateScrollList : MonoBehaviour
         }
 
         currentElements.Add(tempElementButton);
-        tempElementButton.transform.SetSiblingIndex(siblingIndex);
+        newButton.transform.SetSiblingIndex(siblingIndex);
         newButton.transform.localScale = new Vector3(1, 1, 1);
         
     }
