@@ -542,6 +542,9 @@ public class CurveBuffer
             scalelist.Remove(entry);
         }
 
+        if (scalelist.Count == 0)
+            scalelist = new List<ScaleDefinition>(Scales);
+
         int count = scalelist.Count;
         if (count.Equals(1))
         {
@@ -600,6 +603,9 @@ public class CurveBuffer
         {
             scalelist.Remove(entry);
         }
+
+        if (scalelist.Count == 0)
+            scalelist = new List<ScaleDefinition>(Scales);
 
         int count = scalelist.Count;
         if (count.Equals(1))
