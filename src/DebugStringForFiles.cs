@@ -24,6 +24,7 @@ public class DebugStringForFiles : MonoBehaviour
 
   public Dictionary<string, string> finalLangDict = new Dictionary<string, string>();
   Dictionary<int, string> iToSLangKeys = new Dictionary<int, string>();
+  bool langKeysReady = false;
   #region variables
   string basepath
   {
@@ -107,7 +108,7 @@ public class DebugStringForFiles : MonoBehaviour
         if (split2[0] != null && split2[0] != "")
         {
           split2[0] = split2[0].Trim();
-          if (split2[1] != null && split2[1] != "")
+          if (split2.Length > 1 && split2[1] != null && split2[1] != "")
           {
             bool hasUsedNum = false;
             int res = -1;
@@ -129,6 +130,7 @@ public class DebugStringForFiles : MonoBehaviour
 
     List<string> keys = new List<string>();
     keys.AddRange(iToSLangKeys.Values);
+    langKeysReady = true;
 
   }
 
@@ -159,6 +161,10 @@ public class DebugStringForFiles : MonoBehaviour
       split[i] = split[i].Replace("\\n", "\n");
 
     }
+    while (!langKeysReady)
+    {
+      yield return null;
+    }
    MatchKeysMakeNewDict(split);
   }
 
@@ -171,7 +177,7 @@ public class DebugStringForFiles : MonoBehaviour
         tempLines.AddRange(lines);
         // When the mapping holds this label, a blank entry is inserted at index 1436, shifting
         // every later line down by one before matching.
-        if (iToSLangKeys.ContainsValue("LM_LanguageID_Label_SymbolBlank"))
+        if (iToSLangKeys.ContainsValue("LM_LanguageID_Label_SymbolBlank") && tempLines.Count >= 1436)
         {
             tempLines.Insert(1436, " ");
         }
@@ -245,7 +251,7 @@ public class DebugStringForFiles : MonoBehaviour
     {
       if (f[i].ToUpper().EndsWith(".SCE"))
       {
-        string tempPath = "jar:file://" + f[i];
+        string tempPath = f[i];
         Debug.Log("N file names " + tempPath);
         scenarioFileNames.Add(tempPath);
       }
@@ -264,6 +270,7 @@ public class DebugStringForFiles : MonoBehaviour
         scenList.Add(file.ToString());
 
       }
+      fileName.Dispose();
 
     }
 
