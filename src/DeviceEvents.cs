@@ -305,9 +305,9 @@ public class DeviceEventLogManager : MonoBehaviour
 
         foreach (string ts in tempTimeToEvent.Keys)
         {
-            if (!timeToAllEvents.ContainsKey(ts))
+            if (!timeToAllEvents.ContainsKey(ts) || tempTimeToEvent[ts].Any(x => !timeToAllEvents[ts].Contains(x)))
             {
-                foreach (DeviceEvent de in tempTimeToEvent[ts])
+                foreach (DeviceEvent de in tempTimeToEvent[ts].Where(x => !timeToAllEvents.ContainsKey(ts) || !timeToAllEvents[ts].Contains(x)))
                 {
                     if (de is DeviceAlarm)
                     {
@@ -325,7 +325,7 @@ public class DeviceEventLogManager : MonoBehaviour
                         }
                     }
                 }
-                timeToAllEvents[ts] = tempTimeToEvent[ts];
+                timeToAllEvents[ts] = timeToAllEvents.ContainsKey(ts) ? timeToAllEvents[ts].Union(tempTimeToEvent[ts]).ToList() : tempTimeToEvent[ts];
             }
         }
     }
