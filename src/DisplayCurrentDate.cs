@@ -35,6 +35,11 @@ public class DisplayCurrentDate : MonoBehaviour
         
 	}
 
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
     private IEnumerator UpdateCoroutine()
     {
         while (b_onUpdateLoop)

@@ -226,6 +226,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Player.StopCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Player.StopCoroutine(this, routine); }
         public void StopCoroutine(string methodName) { Player.StopCoroutine(this, methodName); }
+        public void StopAllCoroutines() { Player.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time, -1f); }
         public void CancelInvoke() { Player.CancelInvoke(this, null); }
