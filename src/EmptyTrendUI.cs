@@ -77,6 +77,13 @@ public class EmptyTrendUI : MonoBehaviour {
         }
     }
 
+    void OnDestroy() {
+        if (myRenderTexture != null) {
+            myRenderTexture.Release();
+            Destroy(myRenderTexture);
+        }
+    }
+
     void OnPostRender() {
         GL.PushMatrix();    // Push the current data on the stack
         myLayoutManager.LineMaterial.SetPass(0);
@@ -138,6 +145,10 @@ public class EmptyTrendUI : MonoBehaviour {
         }
 
         // Render texture
+        if (myRenderTexture != null) {
+            myRenderTexture.Release();
+            Destroy(myRenderTexture);
+        }
         myRenderTexture = new RenderTexture(rendTexWidth, rendTexHeight, 0);
         myRenderTexture.useMipMap = true;
         myRenderTexture.autoGenerateMips = true;
@@ -247,7 +258,7 @@ public class EmptyTrendUI : MonoBehaviour {
                         labels.Add(rt);
                     } else     // do not squish it all into e.g. °C instead of °C/°C
                     {
-                        for (int count = 0; count < ParamFacades.Length; count++) {
+                        for (int count = 0; count < unitStrings.Count; count++) {
                             rt = CreateLabel(myLayoutManager.Curve_UnitYAxis, myLayoutManager.PositionCurveUnitY_TL, AnchorPos.TL);
                             rt.GetComponent<Text>().text = unitStrings[count];
                             rt.GetComponent<Text>().color = OrderedValueColors[count];
