@@ -258,7 +258,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 
 	void MoveMaxBar(float currentMax)
 	{
-		float totalValue = fMax - _myOppositeInputCatch.fMin;
+		float totalValue = fMax - (_myOppositeInputCatch != null ? _myOppositeInputCatch.fMin : fMin);
 		float finalPercent = ((fMax - currentMax) / totalValue) * 100;
 
 		float desiredHeight = 100 * finalPercent * 0.01f;
@@ -271,7 +271,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 
 	void MoveMinBar(float currentMin)
 	{
-		float totalValue = _myOppositeInputCatch.fMax - fMin;
+		float totalValue = (_myOppositeInputCatch != null ? _myOppositeInputCatch.fMax : fMax) - fMin;
 		float finalPercent = ((currentMin - fMin) / totalValue) * 100;
 
 		float desiredHeight = 100 * finalPercent * 0.01f;
