@@ -20,6 +20,7 @@ public class InteractableSwapEnable : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
     {
+        if (myGameObjectsToActivate.Length == 0) return;
         if (!myGameObjectsToActivate[0].activeSelf && !_myButton.interactable)
         {
             foreach (GameObject go in myGameObjectsToActivate)
