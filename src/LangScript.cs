@@ -42,6 +42,11 @@ public class LangScript : MonoBehaviour {
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
+    }
+
     private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
     {
         if (arg0.buildIndex.Equals(2))
@@ -247,7 +252,13 @@ public class LangScript : MonoBehaviour {
             text = LangMapping.text;
         }
         
-        string textEnum = Regex.Split(text, "enum TLanguageID {\\r")[1];
+        string[] enumParts = Regex.Split(text, "enum TLanguageID {\\r");
+        if (enumParts.Length < 2)
+        {
+            Debug.LogError("Language mapping could not be read");
+            return;
+        }
+        string textEnum = enumParts[1];
         textEnum = Regex.Split(textEnum, "\n};")[0];
 
         // Solve all \r\n issues
@@ -262,7 +273,7 @@ public class LangScript : MonoBehaviour {
                 if (helprow[0] != null && helprow[0] != "")
                 {
                     helprow[0] = helprow[0].Trim();
-                    if (helprow[1] != null && helprow[1] != "")
+                    if (helprow.Length > 1 && helprow[1] != null && helprow[1] != "")
                     {
                         bool breakCase = false;
                         foreach (string s in Regex.Split(helprow[1], "\\D+"))
@@ -337,7 +348,7 @@ public class LangScript : MonoBehaviour {
         // insert an empty placeholder where the symbol was deleted for translation.
         List<string> allLines = new List<string>();
         allLines.AddRange(lines);
-        if (iToSLangKeys.ContainsValue("LM_LanguageID_Label_SymbolBlank"))
+        if (iToSLangKeys.ContainsValue("LM_LanguageID_Label_SymbolBlank") && allLines.Count >= 1670)
         {
             allLines.Insert(1670, "");
         }
