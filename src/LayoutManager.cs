@@ -226,7 +226,14 @@ public class LayoutManager : MonoBehaviour {
                             return;
                         }
                     default:
-                        Debug.LogError("Couldn't restore previous graph: " + displayObjReplacedByASV.panelString);
+                        if (displayObjReplacedByASV.IsGraphic()) {
+                            Debug.LogError("Couldn't restore previous graph: " + displayObjReplacedByASV.panelString);
+                            return;
+                        }
+                        DisplayObject prevDisplayObj = curDisplayObj;
+                        curDisplayObj = displayObjReplacedByASV;
+                        SendPanelToPos(ASVFieldPos);
+                        curDisplayObj = prevDisplayObj;
                         return;
                 }
             }
@@ -1511,7 +1518,7 @@ public class LayoutManager : MonoBehaviour {
 
                             GraphicPanel parent = positionToField[loopStart].parentGraphicPanel;
                             GameObject gameobj = Instantiate(gTrend);
-                            gameobj.name = "Trend Object: " + m.getParameters()[0].UnityID + (m.getParameters().Length > 1 ? " // "+ m.getParameters()[1].UnityID : "");
+                            gameobj.name = "Trend Object" + (m != null && m.getParameters().Length > 0 ? ": " + m.getParameters()[0].UnityID + (m.getParameters().Length > 1 ? " // "+ m.getParameters()[1].UnityID : "") : "");
                             RectTransform calculationObj = gameobj.GetComponent<RectTransform>();
                             if (calculationObj == null) {
                                 calculationObj = gameobj.AddComponent<RectTransform>();
@@ -2271,6 +2278,7 @@ public class LayoutManager : MonoBehaviour {
                     ASVButton = null;
                 }
                 //Then already selected field Pos, create here the ASV graph. 
+                displayObjReplacedByASV = new DisplayObject();
                 CreateASVGraph(selectedField.position, selectedField.top);
                 SendPanelToPos(iASV); //Move panel to previous position
             }
@@ -2474,6 +2482,7 @@ public class LayoutManager : MonoBehaviour {
             }
             Destroy(fieldPositionToTrendGameObject[selectedField.position]);
             fieldPositionToTrendGameObject.Remove(p1);
+            fieldPositionToTrendArrayPosition.Remove(p1);
 
             return true;
         }
