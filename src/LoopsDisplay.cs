@@ -508,7 +508,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel
                 {
                     if ((MyHorizontalCurveBuffer.ID.Equals("VTE") && MyVerticalCurveBuffer.ID.Equals("PCO2")) || (MyHorizontalCurveBuffer.ID.Equals("VTE") && MyVerticalCurveBuffer.ID.Equals("FCO2")))
                     {
-                        for (int i = 0; i < MyHorizontalCurveBuffer.bufferValues.Count; i++)
+                        for (int i = 0; i < MyHorizontalCurveBuffer.bufferValues.Count && i < MyVerticalCurveBuffer.bufferValues.Count; i++)
                         {
                             var d = MyVerticalCurveBuffer.bufferValues[i];
                             if (d > 0.1f)
