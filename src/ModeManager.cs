@@ -53,10 +53,16 @@ public class ModeManager : MonoBehaviour
 		Initialize();
 	}
 
+	private void OnDestroy()
+	{
+		UIEvents.ClosedByCancel -= ButtonDeactivated;
+	}
+
 	bool initialized = false;
 
 	private void Initialize()
 	{
+		UIEvents.ClosedByCancel -= ButtonDeactivated;
 		UIEvents.ClosedByCancel += ButtonDeactivated;
 
 		foreach (var item in gModeKeyVal)
@@ -71,9 +77,9 @@ public class ModeManager : MonoBehaviour
 						buttonToActiveView[item.bButton] = temp;
 				}
 
+		initialized = true;
 		if (this.bTriggerFirst)
 			FirstStart();
-		initialized = true;
 	}
 
 	bool triggeredChangeOfFirstOnEnable = false;
@@ -250,13 +256,14 @@ public class ModeManager : MonoBehaviour
 
 	private void ButtonDeactivated(Button b)
 	{
-		if (buttonToMode.ContainsKey(b))
-			CheckModeViewState();
+		// raised while the cancelled panel is still open; it closes right after
+		if (buttonToMode.ContainsKey(b) && AreAnyActive())
+			ActivateDefault();
 	}
 
 	public void CheckModeViewState()
 	{
-		if (AreAnyActive())
+		if (!AreAnyActive())
 			ActivateDefault();
 	}
 
