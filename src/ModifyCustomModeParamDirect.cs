@@ -99,6 +99,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
                 internalRefreshChange = true;
                 if (!b_isCompliance)
                     mySlider.value = currentVal;
+                internalRefreshChange = false;
             }
             if (currentValText != null)
             {
@@ -153,21 +154,19 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             float maxPercentage = CalculateMaxComplianceValue();
             float minPercentage = CalculateMinComplianceValue();
 
-            if (value > current)
+            if (value > 0)
             {
-                float actual = (value - current) / current;
+                float actual = value;
                     if(actual > maxPercentage)
                         actual = maxPercentage;
                 currentValText.text = "+" + actual.ToString() + "%";
-                currentValText.text = "+" + value.ToString() + "%";
             }
-            else if (value < current)
+            else if (value < 0)
             {
-                float actual = (value - current) / current;
-                    if (actual > minPercentage)
-                        actual = minPercentage;
+                float actual = value;
+                    if (actual < -minPercentage)
+                        actual = -minPercentage;
                 currentValText.text = actual.ToString() + "%";
-                currentValText.text = value.ToString() + "%";
             }
             else
                 currentValText.text = "+0%";
@@ -244,7 +243,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             {
                 f_multipleIncrement += fIncrement;
 
-                targetValue = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + Mathf.Abs(f_multipleIncrement);
+                targetValue = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + f_multipleIncrement;
 
                 if (b_isResistance)
                     ref_resistanceUpdater.DisplayGhost();
@@ -266,6 +265,8 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
 
                         if (currentTargetCompliance >= 2.0f)
                             currentTargetCompliance = 2.0f;
+                        else if (currentTargetCompliance <= 0.3f)
+                            currentTargetCompliance = 0.3f;
 
                         ref_complianceUpdater.DisplayGhost();
 
@@ -335,14 +336,14 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
 
             if (b_isResistance || b_isPatientEffort)
             {
-                f_multipleIncrement += fIncrement;
+                f_multipleIncrement -= fIncrement;
 
                 if (b_isResistance)
                     ref_resistanceUpdater.DisplayGhost();
                 if (b_isPatientEffort)
                     ref_effortUpdater.DisplayGhost();
 
-                targetValue = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) - Mathf.Abs(f_multipleIncrement);
+                targetValue = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + f_multipleIncrement;
 
                 mySlider.value = targetValue;
             }
@@ -353,11 +354,13 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             {
                 float current = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod);
 
-                f_multipleIncrement += fIncrement;
+                f_multipleIncrement -= fIncrement;
 
-                currentTargetCompliance = current - f_multipleIncrement;
+                currentTargetCompliance = current + f_multipleIncrement;
                 if (currentTargetCompliance <= 0.3f)
                     currentTargetCompliance = 0.3f;
+                else if (currentTargetCompliance >= 2.0f)
+                    currentTargetCompliance = 2.0f;
 
                 ref_complianceUpdater.DisplayGhost();
 
