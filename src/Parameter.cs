@@ -160,7 +160,7 @@ public abstract class Parameter
 
     public static float convert_cm_inch(float x)
     {
-        return x >= MINIMUM_VALID ? x * 2.54f : x;
+        return x >= MINIMUM_VALID ? x / 2.54f : x;
     }
 
     public static float convert_mmHg_Torr(float x)
