@@ -216,6 +216,7 @@ public class PatientActivitySwitch : MonoBehaviour
         VentilatorLogic.Instance.patientModel.modifyInitialParameter("otis_mod", otisVal);
         if (ptMotivVal > f_activePassiveThreshold)
         {
+            str_curStatus = "active";
             if (GUITranslationTable.Instance)
             {
                 txt_currentStatus.text = GUITranslationTable.Instance.GetTextByID("patient_activity_active");
@@ -228,6 +229,7 @@ public class PatientActivitySwitch : MonoBehaviour
         }
         else
         {
+            str_curStatus = "passive";
             if (GUITranslationTable.Instance)
             {
                 txt_currentStatus.text = GUITranslationTable.Instance.GetTextByID("patient_activity_passive");
