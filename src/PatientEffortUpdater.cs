@@ -134,8 +134,8 @@ public class PatientEffortUpdater : MonoBehaviour
 
             if (currentTargetEffort > startEffort)
             { 
-                currentValue = previousValue + fIncrement;
-                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, previousValue + fIncrement);
+                currentValue = Mathf.Min(previousValue + fIncrement, currentTargetEffort);
+                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, currentValue);
                 ref_initial.UpdateCurrentVal(currentValue);
                 ref_scene.UpdateCurrentVal(currentValue);
                 sli_initial_slider.value = currentValue;
@@ -143,8 +143,8 @@ public class PatientEffortUpdater : MonoBehaviour
             }
             else if(currentTargetEffort < startEffort)
             {
-                currentValue = previousValue - fIncrement;
-                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, previousValue - fIncrement);
+                currentValue = Mathf.Max(previousValue - fIncrement, currentTargetEffort);
+                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, currentValue);
                 ref_initial.UpdateCurrentVal(currentValue);
                 ref_scene.UpdateCurrentVal(currentValue);
                 sli_initial_slider.value = currentValue;
