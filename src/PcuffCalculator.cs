@@ -43,6 +43,10 @@ public class PcuffCalculator : MonoBehaviour
             }
             if (txt_pPeak != null)
             {
+                if (txt_pPeak.text.StartsWith("-"))
+                {
+                    continue;
+                }
                 int pPeak = 0;
                 int.TryParse(txt_pPeak.text, out pPeak);
 
