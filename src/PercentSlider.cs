@@ -287,14 +287,22 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable {
     }
 
     private void OnDestroy () {
-        if (!b_isActive) {
-            return;
-        }
-
         if (m_Parameter != null) {
             // remove event handler subscription
             m_Parameter.removeEventHandler(onParameterChanged);
             m_Parameter = null;
+        }
+
+        if (m_Param_Min != null) {
+            // remove event handler subscription
+            m_Param_Min.removeEventHandler(OnMinParamChange);
+            m_Param_Min = null;
+        }
+
+        if (m_Param_Max != null) {
+            // remove event handler subscription
+            m_Param_Max.removeEventHandler(OnMaxParamChange);
+            m_Param_Max = null;
         }
 
         if (bMinUnityIDsubscribed) {
@@ -305,6 +313,10 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable {
         if (bMaxUnityIDsubscribed) {
             EventSystemExtension.ParamRefresh.RemoveListener(OnMaxParamChangeUnityID);
             bMaxUnityIDsubscribed = false;
+        }
+
+        if (!b_isActive) {
+            return;
         }
 
         ref_ventStatus.OnPercentSliderDisable(this);
@@ -483,10 +495,12 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable {
 
             yield return new WaitForSeconds(1);
             m_Parameter = VentilatorLogic.Instance.monitorLogic.GetMonitoredParam(param);
-            TranslateValueIntoUsableForPercent(m_Parameter.GetCurrentValueFloat());
+            if (m_Parameter != null) {
+                TranslateValueIntoUsableForPercent(m_Parameter.GetCurrentValueFloat());
+            }
 
             if (timeText != null) {
-                timeText.text = hours.ToString("00") + ":" + minutes.ToString("00");
+                timeText.text = Mathf.Floor(hours).ToString("00") + ":" + Mathf.Floor(minutes).ToString("00");
             }
             yield return new WaitForSeconds(1);
         }

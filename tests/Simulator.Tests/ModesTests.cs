@@ -146,7 +146,7 @@ public class ModesTests
     public void TheVentStatusCountsTheTimeWithinTheWeaningRanges()
     {
         Load(true);
-        Run("click StartVentilation", "wait 65");
+        Run("click StartVentilation", "wait 70");
         Assert.True(Active("VentStatus/PEEP/Time"));
         Assert.Equal("00:01", Text("VentStatus/PEEP/Time/Text"));
     }
