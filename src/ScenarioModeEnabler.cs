@@ -51,7 +51,8 @@ public class ScenarioModeEnabler : MonoBehaviour
         StartCoroutine(TimerCoroutine());
 
         //Activate the button
-        btn_myButton.gameObject.SetActive(!btn_myButton.gameObject.activeInHierarchy);
+        if (btn_myButton.gameObject != gameObject)
+        { btn_myButton.gameObject.SetActive(!btn_myButton.gameObject.activeInHierarchy); }
         btn_myButton.interactable = !btn_myButton.interactable;
     }
 
