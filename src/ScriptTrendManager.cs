@@ -82,6 +82,7 @@ public class TrendManager : MonoBehaviour
 
 
 				m_trends.Add(m);
+				if (m == null) { continue; }
 
 				// Create the list for storing the trend data in form of trendkeyvalue
 				string _temp = m.getParameters()[0].UnityID;
@@ -92,6 +93,10 @@ public class TrendManager : MonoBehaviour
 
 				TrendKeyValuePair trendKeyValuePair = new TrendKeyValuePair(_temp, new List<List<float>>());
 				list_trendValueDataPoints.Add(trendKeyValuePair);
+			}
+			else
+			{
+				m_trends.Add(null);
 			}
 		}
 	}
@@ -210,7 +215,12 @@ public class TrendManager : MonoBehaviour
 			return;
 		}
 
-		MonitorTrendUpdate u = m_trends[0].GetUpdate();
+		IMonitorTrend firstTrend = m_trends.Find(t => t != null);
+		if (firstTrend == null){
+			return;
+		}
+
+		MonitorTrendUpdate u = firstTrend.GetUpdate();
 		if (!u.Equals(MonitorTrendUpdate.nop))
 		{
 			if (u.Equals(MonitorTrendUpdate.redrawAxis))
@@ -266,8 +276,8 @@ public class TrendManager : MonoBehaviour
 								trendKeyValuePair.value.Add(new List<float>());
 							}
 
-							// If temp list has at least one enty add it to the first parameter list
-							if (tempValueList.Count >= 1)
+							// If the first parameter has a valid value add it to the first parameter list
+							if (ymin[0] != -1000000)
 							{
 								for (int i = 0; i < 22; i++)
 								{
@@ -275,9 +285,9 @@ public class TrendManager : MonoBehaviour
 								}
 							}
 
-							// If temp list has at least 2 entries add the second one to the inner list of
+							// If the second parameter has a valid value add it to the inner list of
 							// the second parameter
-							if (tempValueList.Count > 1)
+							if (m.getParameters().Length > 1 && ymin[1] != -1000000)
 							{
 								// If temp list has tow entrys but the inner list for the second param does not exit create one
 								if (trendKeyValuePair.value.Count.Equals(1))
@@ -287,7 +297,7 @@ public class TrendManager : MonoBehaviour
 
 								for (int i = 0; i < 22; i++)
 								{
-									trendKeyValuePair.value[1].Add(tempValueList[1]);
+									trendKeyValuePair.value[1].Add(tempValueList[tempValueList.Count - 1]);
 								}
 							}
 
@@ -309,7 +319,7 @@ public class TrendManager : MonoBehaviour
 			}
 		}
 
-		m_trends[0].SetUpdate(MonitorTrendUpdate.nop);
+		firstTrend.SetUpdate(MonitorTrendUpdate.nop);
 	}
 
 	public List<List<float>> GetTrendData(string key)
