@@ -15,6 +15,12 @@ public class StandbyMenu : MonoBehaviour
 		EventSystemExtension.StartRunMode.AddListener(OnRun);
 	}
 
+	void OnDestroy()
+	{
+		EventSystemExtension.Standby.RemoveListener(OnStandby);
+		EventSystemExtension.StartRunMode.RemoveListener(OnRun);
+	}
+
 	public void OnStandby()
 	{
 		if (!b_isSideMenu)
