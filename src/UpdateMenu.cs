@@ -97,10 +97,10 @@ public class UpdateMenu : MonoBehaviour
 					uwrFile.SetRequestHeader("AUTHORIZATION", MANAGER_UserManagement.Instance.superAuthorization);
 					var asyncOpFile = uwrFile.SendWebRequest();
 					timer = 0;
-					while (!asyncOpFile.isDone)
+					while (!asyncOpFile.isDone && timer <= f_timeOutOnCheck)
 					{
 						timer += .1f;
-						yield return new WaitForSeconds(.1f);
+						yield return new WaitForSecondsRealtime(.1f);
 					}
 					if (timer > f_timeOutOnCheck)
 					{
