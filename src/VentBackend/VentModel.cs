@@ -1169,7 +1169,7 @@ namespace VentBackend
             else if (this.FTimer_InspMan > FControl_Time_Flow)// slowing down to finish on time
                 this.FPneumatic_Control_Flow = 0.0f;
             else// sinuous-type full-term flow
-                FPneumatic_Control_Flow = Math.Max(0.0f, (float)(FControl_Flow_Peak * Math.Sin(Math.PI * FTimer_CycleMan / FControl_Time_Flow)));
+                FPneumatic_Control_Flow = Math.Max(0.0f, (float)(FControl_Flow_Peak * Math.Sin(Math.PI * FTimer_InspMan / FControl_Time_Flow)));
         }
 
         // (IDPHASE_INSP_VC)
@@ -1191,7 +1191,7 @@ namespace VentBackend
             else if (this.FTimer_InspMan > FControl_Time_Flow)// slowing down to finish on time
                 this.FPneumatic_Control_Flow = 0.0f;
             else
-                this.FPneumatic_Control_Flow = Math.Max(0.0f, this.FControl_Flow_Peak * (1.0f - this.FTimer_CycleMan / (2.0f * FControl_Time_Flow)));
+                this.FPneumatic_Control_Flow = Math.Max(0.0f, this.FControl_Flow_Peak * (1.0f - this.FTimer_InspMan / (2.0f * FControl_Time_Flow)));
         }
 
         // (IDPHASE_INSP_VC)
@@ -1202,7 +1202,7 @@ namespace VentBackend
             else if (this.FTimer_InspMan > FControl_Time_Flow)// slowing down to finish on time
                 this.FPneumatic_Control_Flow = 0.0f;
             else
-                this.FPneumatic_Control_Flow = Math.Max(0.0f, this.FControl_Flow_Peak * (1.0f - (float)this.FTimer_CycleMan / (float)this.FControl_Time_Flow));
+                this.FPneumatic_Control_Flow = Math.Max(0.0f, this.FControl_Flow_Peak * (1.0f - (float)this.FTimer_InspMan / (float)this.FControl_Time_Flow));
         }
 
         // (IDPHASE_INSP_PCONTROL)
