@@ -165,7 +165,7 @@ public class VentStatus : MonoBehaviour
 					}
 				}
 				
-				if (withinRangeCount >= list_allSliderParameters.Count)
+				if (withinRangeCount >= (b_allActive ? list_allVirtualSliderParameters.Count : list_allSliderParameters.Count))
 				{
 					i_secondsCount += (int)(f_checkUpdateRate);
 					i_timerBeforeReset = 0;
