@@ -68,6 +68,7 @@ public class VersionNumber : MonoBehaviour
 				}
 			}
 		}
+		www.Dispose();
 		yield return null;
 	}
 
