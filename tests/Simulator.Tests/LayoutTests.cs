@@ -143,6 +143,24 @@ public class LayoutTests
         Assert.True(graph.y2_limits > graph.y1_limits, "the protection limits");
     }
 
+    [Fact]
+    public void LeavingAsvBringsBackTheLoopTheAsvGraphReplaced()
+    {
+        Ventilate(true, 1);
+        Commands.Run("click Field 7");
+        Commands.Run("click Loop_PV");
+        VentilatorLogic.Instance.parameterLogic.SetActiveVentilationMode(VentBackend.VentModeID.ASV);
+        Commands.Run("click Loop Display Paw Volume");
+        Commands.Run("click Tab_Graphics");
+        Commands.Run("click Graphic_ASV");
+        Commands.Run("wait 1");
+        Assert.Null(Player.Find("Loop Display Paw Volume", false));
+        VentilatorLogic.Instance.parameterLogic.SetActiveVentilationMode(VentBackend.VentModeID.PCMV);
+        Commands.Run("wait 1");
+        Assert.Null(Player.Find("ASV Graph", false));
+        Assert.NotNull(Player.Find("Loop Display Paw Volume", false));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
