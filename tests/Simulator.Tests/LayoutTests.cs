@@ -124,6 +124,17 @@ public class LayoutTests
     }
 
     [Fact]
+    public void TrendReplacedByACurveStaysAwayAfterSwitchingLayouts()
+    {
+        Ventilate(true, 1);
+        foreach (string c in new[] { "click Field 7", "click Trend_VT", "click Trend Object: MDL_O_VT", "click Tab_Waveforms", "click Curve_Volume",
+            "click Layout_0", "wait 1", "click Layout_1", "wait 1" })
+            Commands.Run(c);
+        Assert.NotNull(Player.Find("Curve Display Volume", false));
+        Assert.Null(Player.Find("Trend Object", false));
+    }
+
+    [Fact]
     public void AsvGraphFollowsTheMeasuredBreaths()
     {
         Ventilate(true, 1);
