@@ -146,7 +146,9 @@ public class ModesTests
     public void TheVentStatusCountsTheTimeWithinTheWeaningRanges()
     {
         Load(true);
-        Run("click StartVentilation", "wait 70");
+        Run("click StartVentilation", "wait 45");
+        Assert.Equal("00:00", Text("VentStatus/PEEP/Time/Text"));
+        Run("wait 25");
         Assert.True(Active("VentStatus/PEEP/Time"));
         Assert.Equal("00:01", Text("VentStatus/PEEP/Time/Text"));
     }
