@@ -252,6 +252,20 @@ public class AlarmsTests
     }
 
     [Fact]
+    public void ASettingMadeAgainInTheSameSecondIsLoggedAgain()
+    {
+        Load(true);
+        foreach (string c in new[] { "click StartVentilation", "click Button Main Bottom Controls", "wait 0.1" })
+            Commands.Run(c);
+        Step("ControlsWindow/Controls/PEEP", "Plus", 2);
+        Step("ControlsWindow/Controls/PEEP", "Minus", 2);
+        Step("ControlsWindow/Controls/PEEP", "Plus", 2);
+        string log = Commands.Run("show EventLog/Events");
+        Assert.Equal(2, log.Split("PEEP 5 -> 7 mbar").Length - 1);
+        Assert.Contains("PEEP 7 -> 5 mbar", log);
+    }
+
+    [Fact]
     public void FullEventLogKeepsTheLatestEvents()
     {
         Load(true);
