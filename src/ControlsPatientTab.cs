@@ -15,6 +15,12 @@ public class ControlsPatientTab : MonoBehaviour
         EventSystemExtension.StartRunMode.AddListener(OnStandbyChange);
     }
 
+    void OnDestroy()
+    {
+        EventSystemExtension.Standby.RemoveListener(OnStandbyChange);
+        EventSystemExtension.StartRunMode.RemoveListener(OnStandbyChange);
+    }
+
     private void OnStandbyChange()
     {
         if (VentilatorLogic.Instance.RunModeActive.Equals(RunMode.Running))
