@@ -29,7 +29,10 @@ public class ModesTests
     public void AModeIsPreviewedThenConfirmedOrCancelled(bool isC6)
     {
         VentilatorLogic vl = Load(isC6);
-        Run("click StartVentilation", "click Button Main Top Modes", "wait 0.1", "click PCV+");
+        Run("click StartVentilation", "click Button Main Top Modes", "wait 0.1");
+        // the active mode is selected: its Confirm is greyed out
+        Assert.Equal(new Color(21f / 255f, 55f / 255f, 104f / 255f), Commands.Find("ModesWindow/Confirm/Text").GetComponent<Text>().color);
+        Run("click PCV+");
         Assert.Equal("PCV+", Text("ModesWindow/VirtualModeName"));
         Assert.True(Active("ModesWindow/Controls/Pcontrol"));
         Assert.False(Active("ModesWindow/Controls/VT"));
