@@ -231,6 +231,36 @@ public class AlarmsTests
         }
     }
 
+    [Fact]
+    public void BugReportThatCannotBeSentShowsNoThankYou()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
+        string hosts = Environment.GetEnvironmentVariable("SIMULATOR_HOSTS");
+        string unreachable;
+        using (ReportServer server = ReportServer.Start(0, folder)) unreachable = server.HostsSetting;
+        Environment.SetEnvironmentVariable("SIMULATOR_HOSTS", unreachable);
+        try
+        {
+            Load(true);
+            Commands.Run("click OpenBugReport");
+            Commands.Run("wait 1");
+            Commands.Run("set BugReport/Form/Email me@example.org");
+            Commands.Run("click BugReport/Form/Send");
+            Commands.Run("wait 1");
+            for (int i = 0; i < 40 && Commands.Find("BugReport/Loading").activeSelf; i++) Commands.Run("wait 1");
+            Commands.Run("wait 1");
+            Assert.False(Commands.Find("BugReport/Loading").activeSelf);
+            Assert.False(Commands.Find("BugReport/ThankYou").activeSelf);
+            Assert.Equal("x1", Read("TimeControls/TimeScaleText"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SIMULATOR_HOSTS", hosts);
+            Time.timeScale = 1f;
+            Directory.Delete(folder, true);
+        }
+    }
+
     [Theory]
     [InlineData(true, "calarm_bell_C6.png")]
     [InlineData(false, "calarm_bell_C3.png")]
