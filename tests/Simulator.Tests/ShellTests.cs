@@ -267,4 +267,21 @@ public class ShellTests
             Assert.False(Active("UpdateAvailable"));
         });
     }
+
+    [Fact]
+    public void TheUpdateCheckFinishesWhenTheSimulationWasPaused()
+    {
+        WithVersionServer("1.5.0", server =>
+        {
+            FreshPrefs();
+            Load(2, true, 1f);
+            Commands.Run("click TimeControls/Pause");
+            Commands.Run("wait 1");
+            Assert.Equal(0f, Time.timeScale);
+            Commands.Run("click ConfigButton");
+            Assert.True(WaitFor(() => Commands.Find("UpdateDialog").activeSelf));
+            Assert.Equal("Your version 1.4.2 is out of date. Version 1.5.0 is available.", Text("UpdateDialog/Content"));
+            Time.timeScale = 1f;
+        });
+    }
 }
