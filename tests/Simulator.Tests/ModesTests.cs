@@ -87,6 +87,7 @@ public class ModesTests
             Assert.Equal("b/min", Text("ControlsWindow/Controls/Rate/Unit"));
             Assert.Equal("kPa", Text("ControlsWindow/Controls/PetCO2_high/Unit"));
             Assert.True(float.Parse(Text("ControlsWindow/Controls/PetCO2_high/Value"), System.Globalization.CultureInfo.InvariantCulture) < 15f);
+            Assert.True(Commands.Find("ControlsWindow/Controls/PetCO2_high/Bar").GetComponent<Image>().fillAmount > 0.5f);
             Assert.Equal("inch", Text("StandbyMenu/Height_cm/Unit"));
         }
         finally

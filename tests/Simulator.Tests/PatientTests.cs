@@ -40,6 +40,11 @@ public class PatientTests
         Commands.Run("set PatientTab/PatientSettings/Resistance/Slider 40");
         Commands.Run("wait 20");
         Assert.Equal("40", Read("PatientTab/PatientSettings/Resistance/Value"));
+        // two steps up and one down ask for one step above the current value
+        Commands.Run("click PatientTab/PatientSettings/Resistance/Plus");
+        Commands.Run("click PatientTab/PatientSettings/Resistance/Plus");
+        Commands.Run("click PatientTab/PatientSettings/Resistance/Minus");
+        Assert.Equal("45", Read("PatientTab/PatientSettings/Resistance/VirtualValue"));
     }
 
     [Theory]
