@@ -74,6 +74,17 @@ public class ModesTests
     }
 
     [Fact]
+    public void InASVTheHighPressureLimitIsLoweredWithThePasvLimit()
+    {
+        Load(true);
+        Run("click Button Main Top Modes", "wait 0.1", "click ASV", "click ModesWindow/Confirm", "wait 0.5");
+        Run("click AlarmLimits/Pressure_high", "set ControlEditor/Slider 35", "wait 0.5", "click ControlEditor/Confirm", "wait 1");
+        Run("click Button Main Bottom Controls", "wait 0.5");
+        Assert.Equal("35", Text("AlarmLimits/Pressure_high/Value"));
+        Assert.Equal("25", Text("ControlsWindow/Controls/Pasvlimit/Value"));
+    }
+
+    [Fact]
     public void UnitsFollowThePlayerSettings()
     {
         PlayerPrefs.SetString("pressure", "hPa");
