@@ -58,7 +58,7 @@ namespace VentBackend
         private const int IDPHASE_HOLD = 13;
         private const int IDPHASE_INSP_PSUPPORT_MAN = 14;
 
-        private const uint PHASE_CHANGE_MASK = 4278210559u;  // reset all IT/IP timers
+        private const uint PHASE_CHANGE_MASK = VentFlags.PARAM | VentFlags.PHASE_PRESSURELIMITED | VentFlags.EVENT;  // reset all IT/IP timers
 
         private VentilatorState m_State;
         private IVentilatorSettings m_Settings;
@@ -157,7 +157,7 @@ namespace VentBackend
             int IntervalMS = (int)Mathf.Round(interval * 1000.0f);
             while (m_Timer_System < IntervalMS)
             {
-                this.m_Timer_System += 20;// hard coded calculation interval in ms
+                this.m_Timer_System += DeviceConstants.MS_SYSTEM_INTERRUPT;// calculation interval in ms
 
                 // higher level IP control depending on patient model response.
                 switch (FControl_Enum_ChangeMode)
@@ -166,13 +166,13 @@ namespace VentBackend
                         m_PhaseControlFunction();
                         break;
                     case InternalModeChange.user:
-                        if ((this.FControl_Flags & 4096u) == 0u)
+                        if ((this.FControl_Flags & VentFlags.PHASE_INSP_MAN) == 0u)
                             controlModeChange(FControl_Enum_InternalNextMode);
                         else
                             m_PhaseControlFunction();
                         break;
                     case InternalModeChange.apneaReset:
-                        if ((this.FControl_Flags & 4096u) == 0u)
+                        if ((this.FControl_Flags & VentFlags.PHASE_INSP_MAN) == 0u)
                             controlModeChange(FControl_Enum_InternalNextMode);
                         else
                             m_PhaseControlFunction();
@@ -187,31 +187,31 @@ namespace VentBackend
 
                 // 20ms rate patient calculation and low level pneumatic control
                 m_VentilatorParameters.Interval(this.FControl_Flags, this.FPneumatic_Control_Pressure, this.FPneumatic_Control_Flow);
-                this.FControl_Flags &= 4294963200u;// reset all monitoring signals
+                this.FControl_Flags &= ~VentFlags.EVENT;// reset all monitoring signals
 
                 // low level IT phase change control
                 this.FMonitor_Flow_Airway = m_VentilatorParameters.getFlow_ml_per_sec();
                 this.FMonitor_Flow_PeakInsp = System.Math.Max(System.Math.Max(0.0f, this.FMonitor_Flow_Airway), this.FMonitor_Flow_PeakInsp);
-                if ((this.FControl_Flags & 12288u) != 0u && (this.FControl_Flags & 98304u) == 0u && m_VentilatorParameters.getPaw() > this.FControl_Pressure_Max)
+                if ((this.FControl_Flags & VentFlags.PHASE_INSP) != 0u && (this.FControl_Flags & VentFlags.PHASE_PV) == 0u && m_VentilatorParameters.getPaw() > this.FControl_Pressure_Max)
                     this.controlEndOfInspiration(true);
 
                 // low level phase timer
                 if (FTimer_CycleSpn < MS_NOCYCLE)
-                    FTimer_CycleSpn += 20;
+                    FTimer_CycleSpn += DeviceConstants.MS_SYSTEM_INTERRUPT;
 
                 if (this.FTimer_CycleMan < MS_NOCYCLE && FControl_Enum_InternalMode != IDMODE_INSPHOLD)// hold mode should not count-up cycle
-                    FTimer_CycleMan += 20;
+                    FTimer_CycleMan += DeviceConstants.MS_SYSTEM_INTERRUPT;
 
                 if (FTimer_InspMan < MS_NOCYCLE)
-                    FTimer_InspMan += 20;
+                    FTimer_InspMan += DeviceConstants.MS_SYSTEM_INTERRUPT;
 
                 if (FTimer_Phase < MS_NOCYCLE)
-                    FTimer_Phase += 20;
+                    FTimer_Phase += DeviceConstants.MS_SYSTEM_INTERRUPT;
 
                 if (FTimer_PollSpnRate < MS_NOCYCLE)
-                    FTimer_PollSpnRate += 20;
+                    FTimer_PollSpnRate += DeviceConstants.MS_SYSTEM_INTERRUPT;
 
-                if ((FTimer_CycleMax += 20) > MS_CYCLE_TIMEOUT)
+                if ((FTimer_CycleMax += DeviceConstants.MS_SYSTEM_INTERRUPT) > MS_CYCLE_TIMEOUT)
                     controlBeginOfInspiration(TriggerType.VOID, false);
             }
             m_Timer_System -= IntervalMS;
@@ -310,8 +310,8 @@ namespace VentBackend
             switch (FControl_Enum_InternalNextMode)
             {
                 case IDMODE_PVTOOL:
-                    if ((this.FControl_Flags & 65536u) != 0u)
-                        this.FControl_Flags = (this.FControl_Flags & 4294955007u) | 256u | 64u;
+                    if ((this.FControl_Flags & VentFlags.PHASE_PV_SLOPE) != 0u)
+                        this.FControl_Flags = (this.FControl_Flags & ~VentFlags.PHASE_INSP) | VentFlags.EVENT_MANEUVER_CANCELLED | VentFlags.EVENT_MANEUVER_ENDED;
                     result = ManeuverOperationResult.Cancelled_PVTool;
                     break;
                 case IDMODE_INSPHOLD:
@@ -371,7 +371,7 @@ namespace VentBackend
             if (m_State == VentilatorState.STANDBY)
             {
                 this.FControl_Factor_ATC = 0;
-                FControl_Flags &= 4261412863u;
+                FControl_Flags &= ~VentFlags.PARAM_ATC;
                 return;
             }
 
@@ -403,7 +403,7 @@ namespace VentBackend
             // shared volume-control settings
             this.FControl_Pressure_Max = m_Settings.getFloat(ModeControlID.PRESSURE_HIGH_MBAR);
             this.FControl_Factor_ATC = 0.0f;
-            FControl_Flags &= 4261412863u;
+            FControl_Flags &= ~VentFlags.PARAM_ATC;
             this.FControl_Volume_Tital = m_Settings.getFloat(vtidalID);
 
             // settings/variables per mode (phase algorithm in use depending on patient)
@@ -678,9 +678,9 @@ namespace VentBackend
             {
                 FControl_Flag_PressureLtd = AState;
                 if (AState != 0)
-                    this.FControl_Flags |= 16384u;
+                    this.FControl_Flags |= VentFlags.PHASE_PRESSURELIMITED;
                 else
-                    this.FControl_Flags &= ~16384u;
+                    this.FControl_Flags &= ~VentFlags.PHASE_PRESSURELIMITED;
             }
         }
 
@@ -737,7 +737,7 @@ namespace VentBackend
                 }
 
                 this.FMonitor_Flow_PeakInsp = 0.0f;
-                volumeControlled = (this.FControl_Flags & 67108864u) != 0u;
+                volumeControlled = (this.FControl_Flags & VentFlags.PARAM_VCMODE) != 0u;
                 pressureLimited = volumeControlled ? this.FControl_Volume_Tital : (this.FControl_Pressure_Insp - this.FControl_Pressure_Exp);
                 if (trigger == TriggerType.PATIENT_SUPPORT)// simv with spontaneous
                 {
@@ -814,7 +814,7 @@ namespace VentBackend
             }
             else
             {
-                this.FControl_Flags |= (FControl_Enum_Phase == IDPHASE_HOLD || FControl_Enum_Phase == IDPHASE_EXP_PVTOOL_PFALL) ? 64u : 0u;//IE extension ...
+                this.FControl_Flags |= (FControl_Enum_Phase == IDPHASE_HOLD || FControl_Enum_Phase == IDPHASE_EXP_PVTOOL_PFALL) ? VentFlags.EVENT_MANEUVER_ENDED : 0u;//IE extension ...
             }
 
             switch (phase)
@@ -827,7 +827,7 @@ namespace VentBackend
 
                 // volume controlled family
                 case IDPHASE_INSP_VC:
-                    this.FControl_Flags |= 4098u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_MAN | VentFlags.EVENT_CYCLE;
                     this.FPneumatic_Control_Pressure = this.FControl_Pressure_Max;
                     switch (this.FControl_Enum_FlowPattern)// A-B
                     {
@@ -847,22 +847,22 @@ namespace VentBackend
                     }
                     break;
                 case IDPHASE_INSP_PCONTROL:
-                    this.FControl_Flags |= 4098u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_MAN | VentFlags.EVENT_CYCLE;
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Insp_Pcontrol);
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
                 case IDPHASE_INSP_PCONTROLSUPP:
-                    this.FControl_Flags |= 4098u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_MAN | VentFlags.EVENT_CYCLE;
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Insp_PcontrolSupp);
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
                 case IDPHASE_INSP_PSUPPORT:
-                    this.FControl_Flags |= 8192u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_SPN;
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Insp_PSupport);
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
                 case IDPHASE_INSP_PVTOOL:
-                    this.FControl_Flags |= 69666u;
+                    this.FControl_Flags |= VentFlags.PHASE_PV_SLOPE | VentFlags.PHASE_INSP_MAN | VentFlags.EVENT_MANEUVER_STARTED | VentFlags.EVENT_CYCLE;
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Insp_PVTool);
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
@@ -884,7 +884,7 @@ namespace VentBackend
                 // active spontaneous
                 case IDPHASE_EXP_PSUPPORT:
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Exp_Psupport);
-                    this.FControl_Flags |= 4098u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_MAN | VentFlags.EVENT_CYCLE;
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
                 case IDPHASE_EXP_APRV:
@@ -896,7 +896,7 @@ namespace VentBackend
                 case IDPHASE_EXP_PVTOOL_PSTART:
                     this.m_PhaseControlFunction = new Action(controlPhase_Exp_PVTool);
                     this.FPneumatic_Control_Flow = CCONTROL_FLOW_CMVEXPMAX;
-                    this.FControl_Flags |= 32768u;// turn-on flag
+                    this.FControl_Flags |= VentFlags.PHASE_PV_START;// turn-on flag
                     this.FControl_Time_PVExp = (int)(this.m_VentilatorParameters.getMeasured_RCExp() * 10f);// Calculate expiratory time for PV-tool: Re-use real-time  RC of PEEP-domain+ Bias(x2) and then normalize within manuever context.
                     if (FControl_Time_PVExp <= 0)
                         this.FControl_Time_PVExp = 10000;
@@ -908,7 +908,7 @@ namespace VentBackend
                 case IDPHASE_EXP_PVTOOL_PFALL:
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Exp_PVTool);
                     this.FPneumatic_Control_Flow = CCONTROL_FLOW_CMVEXPMAX;
-                    FControl_Flags |= 65536u;
+                    FControl_Flags |= VentFlags.PHASE_PV_SLOPE;
                     EventSystemExtension.TriggerPVToolManeuverMidPointReached();
                     break;
 
@@ -917,13 +917,13 @@ namespace VentBackend
                     this.FPneumatic_Control_Flow = 0;
                     this.FPneumatic_Control_Pressure = 0;
                     if (this.FControl_Enum_InternalMode == IDMODE_EXPHOLD)
-                        this.FControl_Flags |= 262176u;
+                        this.FControl_Flags |= VentFlags.PHASE_HOLD_EXP | VentFlags.EVENT_MANEUVER_STARTED;
                     else
-                        this.FControl_Flags |= 131104u;
+                        this.FControl_Flags |= VentFlags.PHASE_HOLD_INSP | VentFlags.EVENT_MANEUVER_STARTED;
                         break;
                 case IDPHASE_INSP_PSUPPORT_MAN:
                     this.m_PhaseControlFunction = new Action(this.controlPhase_Exp_Psupport);
-                    this.FControl_Flags |= 4096u;
+                    this.FControl_Flags |= VentFlags.PHASE_INSP_MAN;
                     this.FPneumatic_Control_Flow = CPNEUMATIC_FLOW_MAX;
                     break;
             }
@@ -993,7 +993,7 @@ namespace VentBackend
         {
             int newPatternExp = IDPATTERN_EXP_STANDBY;
             int newPatternInsp = IDPATTERN_INSP_NONE;
-            this.FControl_Flags &= ~67108864u;
+            this.FControl_Flags &= ~VentFlags.PARAM_VCMODE;
             this.FControl_Time_TriggerInsp = 0;
             int lastMode = this.FControl_Enum_InternalMode;
             this.FControl_Enum_InternalMode = mode;
@@ -1017,7 +1017,7 @@ namespace VentBackend
             {
                 case 1:// MODE_VC_CMV
                     this.FControl_Time_TriggerInsp = MS_NOCYCLE;
-                    this.FControl_Flags |= 67108864u;
+                    this.FControl_Flags |= VentFlags.PARAM_VCMODE;
                     newPatternExp = IDPATTERN_EXP_CMV;
                     newPatternInsp = IDPATTERN_INSP_VC;
                     break;
@@ -1028,7 +1028,7 @@ namespace VentBackend
                     break;
                 case 3:// MODE_VCSIMV
                     FControl_Time_TriggerInsp = MS_TRIGGERWINDOW;
-                    this.FControl_Flags |= 67108864u;
+                    this.FControl_Flags |= VentFlags.PARAM_VCMODE;
                     newPatternExp = IDPATTERN_EXP_SPONT;
                     newPatternInsp = IDPATTERN_INSP_VC;
                     break;
@@ -1112,9 +1112,9 @@ namespace VentBackend
 
         private void controlEndOfInspiration(bool mandatory)
         {
-            if ((this.FControl_Flags & 4096u) != 0u)// apnea ventilation
+            if ((this.FControl_Flags & VentFlags.PHASE_INSP_MAN) != 0u)// apnea ventilation
                 this.FControl_Flags |= 8u;
-            if ((this.FControl_Flags & 8192u) != 0u)// end of instant pressure support
+            if ((this.FControl_Flags & VentFlags.PHASE_INSP_SPN) != 0u)// end of instant pressure support
                 this.FControl_Flags |= 16u;
 
             EventSystemExtension.TriggerEndInspiration();
@@ -1271,7 +1271,7 @@ namespace VentBackend
         {
             if (this.FTimer_InspMan >= FControl_Time_Insp)
                 this.controlEndOfInspiration(true);
-            else if ((this.FControl_Flags & 98304u) == 98304u)
+            else if ((this.FControl_Flags & VentFlags.PHASE_PV) == VentFlags.PHASE_PV)
             {
                 this.FPneumatic_Control_Pressure = this.FControl_Pressure_PVTop;
             }
@@ -1281,7 +1281,7 @@ namespace VentBackend
                 if (FPneumatic_Control_Pressure > FControl_Pressure_PVTop)
                 {
                     FPneumatic_Control_Pressure = FControl_Pressure_PVTop;
-                    this.FControl_Flags |= 98304u;
+                    this.FControl_Flags |= VentFlags.PHASE_PV;
                 }
             }
         }
@@ -1385,7 +1385,7 @@ namespace VentBackend
         {
             if (this.FTimer_Phase >= 10000)//max allowed time
             {
-                this.FControl_Flags |= 128u;
+                this.FControl_Flags |= VentFlags.EVENT_HOLD_TIMEOUT;
                 this.controlModeChange((int)this.FControl_Enum_VentilationMode);
             }
         }
