@@ -76,28 +76,28 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         updateTrends(interval);
         m_ApneaWatchdog.interval(interval, m_Flags_Accumulated);
 
-        UpdatePressureLimited(1, (m_Flags_Accumulated & (1 << 14)) != 0);
+        UpdatePressureLimited(1, (m_Flags_Accumulated & VentFlags.PHASE_PRESSURELIMITED) != 0);
 
-        if ( (m_Flags_Accumulated & 0xFFF) != 0 ) {
-            if ((m_Flags_Accumulated & (1 << 5)) != 0)
+        if ( (m_Flags_Accumulated & VentFlags.EVENT) != 0 ) {
+            if ((m_Flags_Accumulated & VentFlags.EVENT_MANEUVER_STARTED) != 0)
             {
-                if ((m_Flags_Accumulated & (1 << 16)) != 0)
+                if ((m_Flags_Accumulated & VentFlags.PHASE_PV_SLOPE) != 0)
                 {
                     EventSystemExtension.TriggerStartPVTool();
-                    AddDeviceEvent(new ToolStartedEvent(1501));
+                    AddDeviceEvent(new ToolStartedEvent(ToolsEvent.ID_PVTOOL_START));
                 }
-                if ((m_Flags_Accumulated & (1 << 17)) != 0)
+                if ((m_Flags_Accumulated & VentFlags.PHASE_HOLD_INSP) != 0)
                 {
                     EventSystemExtension.TriggerStartInspHold();
-                    AddDeviceEvent(new ToolStartedEvent(1504));
+                    AddDeviceEvent(new ToolStartedEvent(ToolsEvent.ID_INSPHOLD_START));
                 }
-                if ((m_Flags_Accumulated & (1 << 18)) != 0)
+                if ((m_Flags_Accumulated & VentFlags.PHASE_HOLD_EXP) != 0)
                 {
                     EventSystemExtension.TriggerStartExpHold();
-                    AddDeviceEvent(new ToolStartedEvent(1506));
+                    AddDeviceEvent(new ToolStartedEvent(ToolsEvent.ID_EXPHOLD_START));
                 }
             }
-            if ( (m_Flags_Accumulated & 0x40) != 0 ) {
+            if ( (m_Flags_Accumulated & VentFlags.EVENT_MANEUVER_ENDED) != 0 ) {
                 int ptr = (int)m_CurveBufferAddr;
                 int len = m_FlagBuffer.Length;
                 int delta_ms = 0;
@@ -106,30 +106,30 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
                     if ( ptr < 0 )
                         ptr = len - 1;
                     uint flags = m_FlagBuffer[ptr];
-                    if ( (flags & (1 << 5)) != 0 ) {
-                        if ( (flags & (1 << 17)) != 0 ) {
+                    if ( (flags & VentFlags.EVENT_MANEUVER_STARTED) != 0 ) {
+                        if ( (flags & VentFlags.PHASE_HOLD_INSP) != 0 ) {
                             EventSystemExtension.TriggerEndInspHold();
-                            AddDeviceEvent(new ToolEndedEvent(1505, ((float)delta_ms) / 1000.0f));
+                            AddDeviceEvent(new ToolEndedEvent(ToolsEvent.ID_INSPHOLD_END, ((float)delta_ms) / 1000.0f));
                         } 
-                        else if ( (flags & (1 << 18)) !=       0) {
+                        else if ( (flags & VentFlags.PHASE_HOLD_EXP) !=       0) {
                             EventSystemExtension.TriggerEndExpHold();
-                            AddDeviceEvent(new ToolEndedEvent(1508, ((float)delta_ms) / 1000.0f));
+                            AddDeviceEvent(new ToolEndedEvent(ToolsEvent.ID_EXPHOLD_END, ((float)delta_ms) / 1000.0f));
                         }
-                        else if ((flags & (1 << 16)) != 0) {
-                            if ((m_Flags_Accumulated & (1 << 8)) != 0)
+                        else if ((flags & VentFlags.PHASE_PV_SLOPE) != 0) {
+                            if ((m_Flags_Accumulated & VentFlags.EVENT_MANEUVER_CANCELLED) != 0)
                             {
                                 EventSystemExtension.TriggerCancelPVTool();
-                                AddDeviceEvent(new ToolCancelledEvent(1503));
+                                AddDeviceEvent(new ToolCancelledEvent(ToolsEvent.ID_PVTOOL_CANCELLED));
                             }
                             else
                             {
                                 EventSystemExtension.TriggerEndPVTool();
-                                AddDeviceEvent(new ToolEndedEvent(1502, ((float)delta_ms) / 1000.0f));
+                                AddDeviceEvent(new ToolEndedEvent(ToolsEvent.ID_PVTOOL_END, ((float)delta_ms) / 1000.0f));
                             }
                         }
                         break;
                     }
-                    delta_ms += 20;
+                    delta_ms += DeviceConstants.MS_SYSTEM_INTERRUPT;
                 }
             }
         }
@@ -1260,7 +1260,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
                 }
             }
             else if (m_State == WD_State.ventilation) { // no trigger
-                if (m_apneaTime < m_apneaTimeout && (flags & (0x0F<<15)) == 0) {
+                if (m_apneaTime < m_apneaTimeout && (flags & VentFlags.PHASE_SUSPEND_APNEA) == 0) {
                     m_apneaTime += dt;
                     if (m_apneaTime >= m_apneaTimeout) {
                         transitState(m_BackupMode ? WD_State.backupVentilation : WD_State.apnea);
