@@ -311,7 +311,7 @@ public class DummyParamSingletonsModeManager
             }
 
 
-            bool gogogo = true;
+            bool mayChange = true;
             if (change > 0)
             {
                 //do not allow increasign past the soft limit if that limit is active
@@ -324,13 +324,13 @@ public class DummyParamSingletonsModeManager
                         currentValue > GlobalVariables.activeControl.SoftLimit)
                     {
                         //stay locked
-                        gogogo = false;
+                        mayChange = false;
                     }
                 }
                     
 
                 
-                if (gogogo) {
+                if (mayChange) {
 
                     // ICF special case
                     int tempPlaceCurr = param.GetCurrentValueInt(); //log before
@@ -371,11 +371,11 @@ public class DummyParamSingletonsModeManager
                         currentValue < GlobalVariables.activeControl.SoftLimit)
                     {
                         //do not decrease past a locking upper limit
-                        gogogo = false;
+                        mayChange = false;
                     }
                 }
             //Default case
-            if (gogogo) { 
+            if (mayChange) { 
                        param.DecreaseEditValue();
             }
           

@@ -32,17 +32,17 @@ public class ModeChangeObjectEnableDisable : MonoBehaviour
             GoogleAnalyticsV4.instance.LogEvent("Modes", "Switch mode", VentilatorLogic.Instance.parameterLogic.VirtualVentilationMode.name, 0);
         }
 
-        foreach (ModeNameGameObjects mbvg in ModeChangingGs)
+        foreach (ModeNameGameObjects modeObjects in ModeChangingGs)
         {
-            if (mbvg.ModePairedGameObjects != null)
+            if (modeObjects.ModePairedGameObjects != null)
             {
                 bool isMenuInThisMode = false;
-                if (VentilatorLogic.Instance.parameterLogic.VirtualVentilationMode.name == mbvg.Mode_Name)
+                if (VentilatorLogic.Instance.parameterLogic.VirtualVentilationMode.name == modeObjects.Mode_Name)
                 {
                     isMenuInThisMode = true;
                 }
 
-                foreach (GameObject go in mbvg.ModePairedGameObjects)
+                foreach (GameObject go in modeObjects.ModePairedGameObjects)
                 {
                     go.SetActive(isMenuInThisMode);
                 }
