@@ -1,4 +1,4 @@
-// Alarms and events, time scale, blood gas, cuff pressure, bug report and bitmap conversion (issue G),
+// Alarms and events, time scale, blood gas, cuff pressure, bug report and bitmap conversion,
 // through scene 2 as the host builds it.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// The simulator core (issue B): VentilatorLogic ventilates the patient model, through scene 2 as the host builds it.
+// The simulator core: VentilatorLogic ventilates the patient model, through scene 2 as the host builds it.
 using UnityEngine.SceneManagement;
 using VentBackend;
 using Xunit;

@@ -1,4 +1,4 @@
-// Modes and controls (issue D): select and confirm a mode, set controls, apnea backup, holds and the
+// Modes and controls: select and confirm a mode, set controls, apnea backup, holds and the
 // P/V tool, the weaning display; through scene 2 as the host builds it.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Patient conditions and scenarios (issue E), through scene 2 as the host builds it.
+// Patient conditions and scenarios, through scene 2 as the host builds it.
 using UnityEngine;
 using UnityEngine.UI;
 using VentBackend;

@@ -1,4 +1,4 @@
-// The start scene and the application shell (issue F), through the scenes as the host builds them.
+// The start scene and the application shell, through the scenes as the host builds them.
 using System;
 using System.Globalization;
 using System.IO;
