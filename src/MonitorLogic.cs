@@ -438,7 +438,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         m_CurveData[ (int) VentCurveID.Ptp ] = Ptp;
         m_FlagBuffer[ (int) m_CurveBufferAddr ] = flags;
         for ( int i = 0; i < 8; i++ ) {
-            m_CurveBuffer[ i, (int) m_CurveBufferAddr ] = m_CurveData[ (int) i ];
+            m_CurveBuffer[ i, (int) m_CurveBufferAddr ] = m_CurveData[ i ];
         }
         m_CurveBufferAddr = (m_CurveBufferAddr + 1) % (uint) m_FlagBuffer.Length;
         m_Flags_Accumulated |= flags;

@@ -195,12 +195,10 @@ public class ScenarioGUIManager : MonoBehaviour
             List<string> scenarioNames = myDummyScenarioImplementor.GetScenarioKeys();
             if (scenarioNames.Contains(key))
             {
-                int index = scenarioNames.IndexOf(key);
-                return index;
+                return scenarioNames.IndexOf(key);
             }
             else if (scenarioNames.Contains (keyButResistance)) {
-                int index = scenarioNames.IndexOf(keyButResistance);
-                return index;
+                return scenarioNames.IndexOf(keyButResistance);
             }
             else {
                 Debug.LogError("Key was not found for scenario " + key);

@@ -20,7 +20,7 @@ public class MonitoredParameter : IndicatedParameter
     private DeviceAlarmData.AlarmID m_activeAlarmId;
 
     public MonitoredParameter(int id)
-        : base((int)id, ID_2_UNIT[id])
+        : base(id, ID_2_UNIT[id])
     {
     }
 
