@@ -221,12 +221,12 @@ public class DebugStringForFiles : MonoBehaviour
 
   /// <summary>
   /// Lists the scenarios folder, sorts the paths, keeps names ending in .sce in any letter case,
-  /// then loads each one over a jar URL in turn and logs every text; at the end it yields 1,
+  /// then loads each one in turn and logs every text; at the end it yields 1,
   /// whatever was loaded.
   /// </summary>
   private IEnumerator loadScenarios()
   {
-    string newPath = Path.Combine("jar:file://" + Application.dataPath + @"/StreamingAssets", scenarioFolderName);
+    string newPath = Path.Combine(Application.dataPath + @"/StreamingAssets", scenarioFolderName);
     Debug.Log("Directory.GetFiles(path: " + newPath);
 
     if (new System.IO.DirectoryInfo(newPath).GetFiles() == null)

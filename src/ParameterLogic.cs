@@ -493,7 +493,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
                 float vt_max = Mathf.Min(maxT - minT - minPauseInspT, peakQ / QPEAK_MIN);
                 
                 float i2e_min = (vt_min + minPauseInspT) / (maxT - vt_min - minPauseInspT);
-                float i2e_max = Math.Min((maxT - minT)/ minT, vt_max / (maxT - vt_max));
+                float i2e_max = Math.Min((maxT - minT)/ minT, (vt_max + minPauseInspT) / (maxT - vt_max - minPauseInspT));
 
                 changed = range.setDynamicMin(0, Fractional2Control(i2e_min)) || changed;
                 changed = range.setDynamicMax(0, Fractional2Control(i2e_max)) || changed;
@@ -673,7 +673,7 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             float cycle = 60.0f / rate;
             float peakQ = m_siblings[(int)ModeControlID.VT_ML].GetCurrentValueFloat() * Factor_FlowPattern(m_siblings) * Factor_Sigh(m_siblings);
             float tip = m_siblings[(int)ModeControlID.TIP_SEC].GetCurrentValueFloat();
-            float fact = Mathf.Min(4f, 0.2f * cycle);
+            float fact = Mathf.Min(4f, cycle);
             float tinspmin = Mathf.Min(0.8f, Mathf.Max(0.2f, 0.2f * fact));
             float maxVT = cycle - tinspmin - tip;
             changed = range.setDynamicMin(0, peakQ / maxVT) || changed;
@@ -1272,6 +1272,12 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
             EventSystemExtension.TriggerVirtualModeChange();
             EventSystemExtension.TriggerParamRefresh();
         }
+        else if (modeID != m_presetMode.ModeID)
+        {
+            CancelVirtualVentilationMode();
+            updateInfoParams();
+            EventSystemExtension.TriggerVirtualModeChange();
+        }
     }
 
 
@@ -1794,9 +1800,9 @@ public class ParameterLogic : IVentilatorSettings, IPatientModelAutoset
                     m_Controls[id].SetStandby(false);
                 }
                 m_monitor.EnableAlarms();
+                m_standBy = false;
                 startMode(false);
                 EventSystemExtension.TriggerBackUp(false);
-                m_standBy = false;
             }
             finally
             {

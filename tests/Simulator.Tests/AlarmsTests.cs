@@ -313,4 +313,19 @@ public class AlarmsTests
         Assert.Same(before, monitor.AllEvents[197]);
         Assert.Contains("Insp hold Started", Commands.Run("show EventLog/Events"));
     }
+
+    [Fact]
+    public void AnInverseRatioSetInStandbyIsAlarmedWhenVentilationStarts()
+    {
+        Load(true);
+        Commands.Run("click Button Main Bottom Controls");
+        Commands.Run("wait 0.2");
+        Commands.Run("click ControlsWindow/Controls/TI");
+        Commands.Run("set ControlEditor/Slider 3");
+        Commands.Run("wait 0.5");
+        Commands.Run("click ControlEditor/Confirm");
+        Commands.Run("click StartVentilation");
+        Commands.Run("wait 5");
+        Assert.Equal(Translated("LM_LanguageID_Alarm_IRV"), Read("AlarmBar/Text"));
+    }
 }

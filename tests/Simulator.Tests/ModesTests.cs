@@ -37,6 +37,15 @@ public class ModesTests
         Assert.True(Active("ModesWindow/Controls/Pcontrol"));
         Assert.False(Active("ModesWindow/Controls/VT"));
         Assert.Equal("APVsimv", Text("ActiveModeName"));
+        if (isC6)
+        {
+            // choosing the active mode again drops the preview
+            Run("click APVsimv");
+            Assert.Equal("APVsimv", vl.virtualModeName);
+            Assert.False(Active("ModesWindow/Controls/Pcontrol"));
+            Assert.True(Active("ModesWindow/Controls/VT"));
+            Run("click PCV+");
+        }
         Run("click ModesWindow/Cancel");
         Assert.Equal("APVsimv", vl.virtualModeName);
         Assert.False(Active("ModesWindow"));
@@ -107,6 +116,21 @@ public class ModesTests
             PlayerPrefs.SetString("CO2", "mmHg");
             PlayerPrefs.SetString("cmCode", "cm");
         }
+    }
+
+    [Fact]
+    public void WithPeakFlowTimingThePeakFlowLeavesTheMinimumExpirationTime()
+    {
+        PlayerPrefs.SetString("TICode", "Peak_flow");
+        try
+        {
+            Load(true);
+            Run("click StartVentilation", "click Button Main Top Modes", "wait 0.1", "click (S)CMV", "click ModesWindow/Confirm", "wait 1");
+            Run("click Button Main Bottom Controls", "wait 0.2", "click ControlsWindow/Controls/Peak_flow", "set ControlEditor/Slider 1", "wait 0.5", "click ControlEditor/Confirm");
+            // 560 ml in at most 5 s less 0.8 s of expiration
+            Assert.Equal("15", Text("ControlsWindow/Controls/Peak_flow/Value"));
+        }
+        finally { PlayerPrefs.DeleteKey("TICode"); }
     }
 
     [Fact]
